@@ -1,0 +1,14 @@
+global using System;
+global using System.Threading.Tasks;
+global using Microsoft.AspNetCore.Components;
+global using Microsoft.AspNetCore.Components.Authorization;
+global using Microsoft.AspNetCore.Components.Routing;
+global using Microsoft.AspNetCore.Components.Web;
+global using MudBlazor;
+global using POS.Hybrid;
+global using POS.Hybrid.Components;
+global using POS.Shared.Components.Dialogs;
+global using POS.Shared.Components.Layout;
+global using POS.Shared.Components.Shared;
+global using POS.Shared.Components.Pages;
+global using static Microsoft.AspNetCore.Components.Web.RenderMode;
