@@ -23,7 +23,7 @@ public sealed record CustomOrderDetail(
     string DeliveryPartner = "",
     string TrackingReference = "",
     string DeliveryWindow = "",
-    IReadOnlyList<CustomOrderPhoto> Photos = null,
-    IReadOnlyList<CustomOrderReceipt> Payments = null,
+    IReadOnlyList<CustomOrderPhoto>? Photos = null,
+    IReadOnlyList<CustomOrderReceipt>? Payments = null,
     int MaxPhotos = 4,
     int MaxOriginalPhotoMb = 3);

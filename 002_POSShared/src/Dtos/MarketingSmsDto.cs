@@ -86,6 +86,9 @@ public sealed class CustomerOrderDetailsDto
 public sealed record CustomerDocumentOrderLineDto(string Description,
     decimal Quantity, decimal UnitPrice, decimal Total);
 
+public sealed record CustomerDocumentLineDto(string Description,
+    decimal Quantity, decimal UnitPrice, decimal Total);
+
 public sealed class CustomerRepairEventDto
 {
     public DateTime Date { get; set; }
@@ -240,4 +243,28 @@ public sealed class SmsProviderRouteDto
     /// Variable names in the order the provider template expects them for this route code.
     /// </summary>
     public string[] VariableNames { get; set; } = [];
+}
+
+public sealed class SmsSetupDto
+{
+    public string Header { get; set; } = "";
+    public string PublicBaseUrl { get; set; } = "";
+    public bool CanManageRegistration { get; set; }
+}
+
+public sealed class SmsAuditDto
+{
+    public DateTime CreatedAt { get; set; }
+    public string Action { get; set; } = "";
+    public string ChangedBy { get; set; } = "";
+    public string Detail { get; set; } = "";
+}
+
+public sealed class SmsOwnerMessageDto
+{
+    public DateTime SentAt { get; set; }
+    public string TemplateCode { get; set; } = "";
+    public string Mobile { get; set; } = "";
+    public string Status { get; set; } = "";
+    public int Segments { get; set; }
 }

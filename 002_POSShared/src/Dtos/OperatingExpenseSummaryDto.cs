@@ -13,3 +13,12 @@ public class OperatingExpenseSummaryDto
     public int Count { get; set; }
     public List<OperatingExpenseCategorySummaryDto> Categories { get; set; } = new();
 }
+
+public class OperatingExpenseCategorySummaryDto
+{
+    public string Category { get; set; } = string.Empty;
+    public int Count { get; set; }
+    public decimal Amount { get; set; }
+    public decimal TaxAmount { get; set; }
+    public decimal TotalAmount { get; set; }
+}

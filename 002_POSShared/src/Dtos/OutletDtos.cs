@@ -2,6 +2,16 @@ using POS.Shared.Enums;
 
 namespace POS.Shared.Dtos;
 
+public class OutletDto
+{
+    public int Id { get; set; }
+    public int? ClientTenantId { get; set; }
+    public string Code { get; set; } = string.Empty;
+    public string Name { get; set; } = string.Empty;
+    public string City { get; set; } = string.Empty;
+    public bool IsActive { get; set; }
+}
+
 /// <summary>
 /// Hub connection modes passed to SetModeAsync.
 /// </summary>

@@ -42,3 +42,11 @@ public sealed class OutletSupplierAllocationDto
     public Guid ReceiptSyncId { get; set; }
     public decimal Amount { get; set; }
 }
+
+public sealed class OutletFinancialPosting
+{
+    public string DebitAccountCode { get; set; } = "";
+    public string CreditAccountCode { get; set; } = "";
+    public decimal Amount { get; set; }
+    public string Description { get; set; } = "";
+}

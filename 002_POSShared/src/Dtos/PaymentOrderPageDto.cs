@@ -16,3 +16,14 @@ public sealed class PaymentOrderPageDto
     public int PageNumber { get; set; } = 1;
     public int PageSize { get; set; } = 20;
 }
+
+public class PaymentOrderDto
+{
+    public int Id { get; set; }
+    public decimal Amount { get; set; }
+    public string Status { get; set; } = string.Empty;
+    /// <summary>
+    /// The full upi://pay payload; print documents encode it into the QR as is.
+    /// </summary>
+    public string UpiUri { get; set; } = string.Empty;
+}

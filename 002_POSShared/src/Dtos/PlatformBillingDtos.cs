@@ -81,3 +81,26 @@ public sealed class PaymentNotificationReadiness
     public string EmailDetail { get; set; } = "";
     public string SmsDetail { get; set; } = "";
 }
+
+public sealed class PlatformBillingPayment
+{
+    public Guid Id { get; set; }
+    public int? ClientTenantId { get; set; }
+    public string ClientCode { get; set; } = "";
+    public string ClientName { get; set; } = "";
+    public string PlanName { get; set; } = "";
+    public string BillingCycle { get; set; } = "";
+    public DateTime RecordedAt { get; set; }
+    public string Status { get; set; } = "";
+    public string InvoiceNumber { get; set; } = "";
+    public string PaymentId { get; set; } = "";
+    public decimal Total { get; set; }
+    public decimal Captured { get; set; }
+    /// <summary>
+    /// Null when the refunded amount is not known yet and needs reconciliation.
+    /// </summary>
+    public decimal? Refunded { get; set; }
+    public string EmailStatus { get; set; } = "";
+    public string SmsStatus { get; set; } = "";
+}
+

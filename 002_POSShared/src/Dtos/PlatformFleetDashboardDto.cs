@@ -50,3 +50,15 @@ public sealed class PlatformFleetTenantDto
     public List<PlatformFleetHubDto> Hubs { get; set; } = [];
     public List<SubscriptionAppEntitlementDto> AppEntitlements { get; set; } = [];
 }
+
+public sealed class PlatformFleetHubDto
+{
+    public string HubId { get; set; } = string.Empty;
+    public int OutletId { get; set; }
+    public string OutletName { get; set; } = string.Empty;
+    public string Version { get; set; } = string.Empty;
+    public bool IsOnline { get; set; }
+    public DateTime? LastSeenAtUtc { get; set; }
+    public long PendingUploadCount { get; set; }
+    public long FailedOperationCount { get; set; }
+}

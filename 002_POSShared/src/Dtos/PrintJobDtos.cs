@@ -113,3 +113,16 @@ public class PrintBridgeStatusDto
     public string LoggedInUserName { get; set; } = string.Empty;
     public string Message { get; set; } = string.Empty;
 }
+
+/// <summary>
+/// Per-route overrides of the receipt template; a null or blank value keeps the template's.
+/// </summary>
+public class PrintRouteDto
+{
+    public string PaperProfile { get; set; } = string.Empty;
+    public string? PrintTemplate { get; set; }
+    public int? FontScale { get; set; }
+    public int? PrintDensity { get; set; }
+    public int? SafeWidthMm { get; set; }
+    public int? LineWidthChars { get; set; }
+}

@@ -228,3 +228,24 @@ public sealed class SubscriptionPlanCatalogDto
     public List<SubscriptionPlanDto> Plans { get; set; } = [];
     public List<SubscriptionCatalogFeatureDto> Features { get; set; } = [];
 }
+
+public sealed class PaymentNotificationDto
+{
+    public Guid Id { get; set; }
+    public Guid CheckoutId { get; set; }
+    public string Channel { get; set; } = "";
+    public string Status { get; set; } = "";
+    public string Detail { get; set; } = "";
+    public int Attempts { get; set; }
+    public DateTime UpdatedAt { get; set; }
+    public string ProviderReference { get; set; } = "";
+    public string HistoryJson { get; set; } = "";
+}
+
+public sealed class SubscriptionCatalogFeatureDto
+{
+    public string Code { get; set; } = string.Empty;
+    public string Name { get; set; } = string.Empty;
+    public string Description { get; set; } = string.Empty;
+}
+

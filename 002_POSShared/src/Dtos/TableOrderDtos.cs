@@ -127,3 +127,21 @@ public class DigitalOrderQueueItemDto
     public DateTime? ClosedAt { get; set; }
     public List<TableOrderItemDto> Items { get; set; } = new();
 }
+
+/// <summary>
+/// Read side of Entities.TableOrderItem, with display names and the Source fields of
+/// UpsertTableOrderItemDto.
+/// </summary>
+public class TableOrderItemDto
+{
+    public int Id { get; set; }
+    public int ProductId { get; set; }
+    public int? ProductVariantId { get; set; }
+    public string ProductName { get; set; } = string.Empty;
+    public string VariantName { get; set; } = string.Empty;
+    public int Quantity { get; set; }
+    public decimal UnitPrice { get; set; }
+    public string Note { get; set; } = "Regular";
+    public string Source { get; set; } = string.Empty;
+    public string SourceToken { get; set; } = string.Empty;
+}

@@ -132,3 +132,11 @@ public static class SubscriptionPlanPresentation
         return standard.Concat(custom).ToList();
     }
 }
+
+public class SubscriptionFeatureDto
+{
+    public string FeatureCode { get; set; } = string.Empty;
+    public string FeatureName { get; set; } = string.Empty;
+    public bool IsEnabled { get; set; }
+}
+

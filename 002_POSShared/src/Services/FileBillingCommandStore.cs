@@ -70,7 +70,7 @@ public sealed class FileBillingCommandStore : IBillingCommandStore
             {
                 // Saving the same command again is idempotent only when the bytes are identical;
                 // any difference is refused so the original request is never replaced.
-                if (!body.AsSpan().SequenceEqual(await File.ReadAllBytesAsync(path))) throw new InvalidOperationException("The saved billing command cannot be overwritten with different contents. Recover the original request.");
+                if (!(await File.ReadAllBytesAsync(path)).AsSpan().SequenceEqual(body)) throw new InvalidOperationException("The saved billing command cannot be overwritten with different contents. Recover the original request.");
                 syncDirectory?.Invoke(directory); return;
             }
             temporary = Path.Combine(directory, Guid.NewGuid().ToString("N") + ".tmp");

@@ -1,3 +1,4 @@
+using POS.Shared.Constants;
 using System.Net.Http.Json;
 using POS.Shared.Dtos;
 

@@ -6,7 +6,6 @@ using POS.Shared.Services;
 
 namespace POS.Shared.Components.Pages;
 
-[Authorize, Route("/custom-orders"), Layout(typeof(Layout.PosMainLayout))]
 public partial class CustomCakeOrdersPage : ComponentBase
 {
     [Inject]

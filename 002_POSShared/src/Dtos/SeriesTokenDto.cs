@@ -1,0 +1,6 @@
+namespace POS.Shared.Dtos;
+
+public class SeriesTokenDto
+{
+    public string? Token { get; set; }
+}
