@@ -37,7 +37,7 @@ public static class MauiProgram
 		// Forwards the interface to the same singleton, so code injecting either type shares one
 		// connectivity state instead of getting two instances.
 		builder.Services.AddSingleton<IOutletConnectivityService>(sp => sp.GetRequiredService<HybridOutletConnectivityService>());
-		builder.Services.AddSingleton<IDeviceUpdateService, HybridDeviceUpdateService>();
+		builder.Services.AddSingleton<IDeviceUpdateService, NoDeviceUpdateService>();
 		// Registered transient because the HTTP client factory builds message handlers per handler
 		// pipeline and needs a fresh handler each time.
 		builder.Services.AddTransient<HybridOutletEndpointHandler>();

@@ -24,6 +24,7 @@ public static class ServiceCollectionExtensions
         services.TryAddScoped<CurrencyDisplayService>();
         services.TryAddScoped<WorkspaceIdentityService>();
 
+        services.TryAddScoped<AuthApiClient>();
         services.TryAddScoped<OwnerAdminApiClient>();
         services.TryAddScoped<DashboardApiClient>();
         services.TryAddScoped<PlatformMaintenanceApiClient>();
@@ -37,6 +38,7 @@ public static class ServiceCollectionExtensions
         services.TryAddScoped<DigitalMenusApiClient>();
         services.TryAddScoped<GrnApiClient>();
         services.TryAddScoped<GstComplianceApiClient>();
+        services.TryAddScoped<InventoryApiClient>();
         services.TryAddScoped<JobsheetsApiClient>();
         services.TryAddScoped<MobileAnnouncementsApiClient>();
         services.TryAddScoped<OutletHubManagementApiClient>();

@@ -1,0 +1,52 @@
+using Microsoft.Maui.Storage;
+using Microsoft.AspNetCore.Components.Authorization;
+using Microsoft.Extensions.DependencyInjection;
+using POS.Hybrid;
+using POS.Shared.Dtos;
+using POS.Shared.Services;
+using Xunit;
+
+namespace POS.Tests;
+
+/// <summary>Sign-in through the program's own service wiring against the cloud API stand-in.</summary>
+[Collection("Device")]
+public class SignInTests
+{
+    public static async Task<IServiceProvider> StartProgramAsync()
+    {
+        Preferences.Default.Set("pos.outlet.cloud-api-base-url", TestHost.CloudApi);
+        var services = MauiProgram.CreateMauiApp().Services;
+        await services.GetRequiredService<IOutletConnectivityService>().InitialiseAsync();
+        return services;
+    }
+
+    [Fact]
+    public async Task A_wrong_password_gets_the_api_message_and_the_right_one_signs_in_until_sign_out()
+    {
+        var services = await StartProgramAsync();
+        using var scope = services.CreateScope();
+        var auth = scope.ServiceProvider.GetRequiredService<IClientAuthService>();
+        var state = services.GetRequiredService<AuthenticationStateProvider>();
+
+        var refused = await auth.LoginAsync(new LoginRequestDto { UserName = "owner", Password = "not-it" });
+        var accepted = await auth.LoginAsync(new LoginRequestDto { UserName = "owner", Password = "Owner@123" });
+        var principal = (await state.GetAuthenticationStateAsync()).User;
+
+        Assert.False(refused!.IsSuccess);
+        Assert.Equal("The user name or password is incorrect.", refused.Message);
+        Assert.True(accepted!.IsSuccess);
+        Assert.True(principal.IsInRole("OWNER"));
+        Assert.Equal(ClientSessionModes.CloudAuthenticated, auth.SessionStatus.Mode);
+
+        using (var restart = (await StartProgramAsync()).CreateScope())
+        {
+            var restored = await restart.ServiceProvider.GetRequiredService<IClientAuthService>().GetCurrentUserAsync();
+            Assert.Equal(accepted.User!.UserId, restored!.UserId);
+        }
+
+        await auth.LogoutAsync();
+        using var afterSignOut = (await StartProgramAsync()).CreateScope();
+        Assert.Null(await afterSignOut.ServiceProvider.GetRequiredService<IClientAuthService>().GetCurrentUserAsync());
+        Assert.False((await state.GetAuthenticationStateAsync()).User.Identity!.IsAuthenticated);
+    }
+}

@@ -1,0 +1,51 @@
+using System.Net;
+using System.Net.Sockets;
+using System.Runtime.CompilerServices;
+using Xunit;
+
+namespace POS.Tests;
+
+/// <summary>Process-wide settings and the cloud API stand-in, started once on a free port.</summary>
+public static class TestHost
+{
+    [ModuleInitializer]
+    internal static void UseTemporaryDeviceStorage()
+        => Environment.SetEnvironmentVariable("Maui__DataFolder", Directory.CreateTempSubdirectory("pos-tests-").FullName);
+
+    private static readonly Lazy<string> Api = new(() =>
+    {
+        var port = FreePort();
+        var entry = typeof(PosApi.Store).Assembly.EntryPoint!;
+        new Thread(() => entry.Invoke(null, [new[] { $"--PosApi:Port={port}", "--Logging:LogLevel:Default=Warning" }])) { IsBackground = true }.Start();
+        var address = $"http://127.0.0.1:{port}/";
+        WaitUntilAnswering(address);
+        return address;
+    });
+
+    /// <summary>The base address of the running cloud API stand-in.</summary>
+    public static string CloudApi => Api.Value;
+
+    public static int FreePort()
+    {
+        var listener = new TcpListener(IPAddress.Loopback, 0);
+        listener.Start();
+        var port = ((IPEndPoint)listener.LocalEndpoint).Port;
+        listener.Stop();
+        return port;
+    }
+
+    public static void WaitUntilAnswering(string address)
+    {
+        using var http = new HttpClient();
+        for (var attempt = 0; attempt < 200; attempt++)
+        {
+            try { http.GetAsync(address).GetAwaiter().GetResult(); return; }
+            catch (HttpRequestException) { Thread.Sleep(100); }
+        }
+        throw new TimeoutException($"{address} did not answer.");
+    }
+}
+
+/// <summary>Tests that change the device's Preferences run one at a time.</summary>
+[CollectionDefinition("Device")]
+public sealed class DeviceCollection;
