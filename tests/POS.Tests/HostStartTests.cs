@@ -11,6 +11,7 @@ public class HostStartTests
     {
         var port = TestHost.FreePort();
         Environment.SetEnvironmentVariable("Maui__Port", port.ToString());
+        Environment.SetEnvironmentVariable("Logging__LogLevel__Default", "Warning");
         var run = Task.Run(POS.Hybrid.WinUI.Program.Main);
         var address = $"http://127.0.0.1:{port}/";
         TestHost.WaitUntilAnswering(address);
