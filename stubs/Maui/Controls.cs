@@ -87,9 +87,22 @@ namespace Microsoft.Maui.Controls
 
     public abstract class Application
     {
+        private readonly List<Window> _windows = [];
+
+        protected Application() => Current = this;
+
+        public static Application? Current { get; private set; }
+
+        public IReadOnlyList<Window> Windows => _windows;
+
         protected virtual Window CreateWindow(IActivationState? activationState)
             => throw new InvalidOperationException("The application must create its window.");
 
-        internal Window OpenWindow() => CreateWindow(null);
+        internal Window OpenWindow()
+        {
+            var window = CreateWindow(null);
+            _windows.Add(window);
+            return window;
+        }
     }
 }

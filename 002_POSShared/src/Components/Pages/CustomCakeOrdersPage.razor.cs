@@ -120,7 +120,7 @@ public partial class CustomCakeOrdersPage : ComponentBase
             __builder.CloseElement();
             __builder.OpenElement(74, "em");
             __builder.AddAttribute(75, "b-o4knfzq4z6");
-            __builder.AddContent(76, this.Money(this.DueThisWeek.Sum(o => o.Total)));
+            __builder.AddContent(76, Money(this.DueThisWeek.Sum(o => o.Total)));
             __builder.AddContent(77, " order value");
             __builder.CloseElement();
             __builder.CloseElement();
@@ -136,11 +136,11 @@ public partial class CustomCakeOrdersPage : ComponentBase
             __builder.OpenElement(86, "strong");
             __builder.AddAttribute(87, "b-o4knfzq4z6");
             // Before the report loads, the figures show zero.
-            __builder.AddContent(88, this.Money((this._report?.PaymentsReceived ?? (default(decimal)))));
+            __builder.AddContent(88, Money((this._report?.PaymentsReceived ?? (default(decimal)))));
             __builder.CloseElement();
             __builder.OpenElement(89, "em");
             __builder.AddAttribute(90, "b-o4knfzq4z6");
-            __builder.AddContent(91, this.Money((this._report?.Outstanding ?? (default(decimal)))));
+            __builder.AddContent(91, Money((this._report?.Outstanding ?? (default(decimal)))));
             __builder.AddContent(92, " balance due");
             __builder.CloseElement();
             __builder.CloseElement();
@@ -240,7 +240,7 @@ public partial class CustomCakeOrdersPage : ComponentBase
             __builder.OpenElement(154, "div");
             __builder.AddAttribute(155, "class", "kanban-board");
             __builder.AddAttribute(156, "b-o4knfzq4z6");
-            foreach (var lane in this.ProductionLanes)
+            foreach (var lane in ProductionLanes)
             {
                 __builder.OpenElement(157, "section");
                 __builder.AddAttribute(158, "class", "kanban-lane");
@@ -293,7 +293,7 @@ public partial class CustomCakeOrdersPage : ComponentBase
                     __builder.OpenElement(194, "span");
                     __builder.AddAttribute(195, "class", "mini-avatar");
                     __builder.AddAttribute(196, "b-o4knfzq4z6");
-                    __builder.AddContent(197, this.Initials(task.Order.Customer));
+                    __builder.AddContent(197, Initials(task.Order.Customer));
                     __builder.CloseElement();
                     __builder.OpenElement(198, "small");
                     __builder.AddAttribute(199, "b-o4knfzq4z6");
@@ -472,7 +472,7 @@ public partial class CustomCakeOrdersPage : ComponentBase
             __builder.AddAttribute(303, "b-o4knfzq4z6");
             __builder.OpenElement(304, "b");
             __builder.AddAttribute(305, "b-o4knfzq4z6");
-            __builder.AddContent(306, this.Money(this.CalendarOrders.Sum(o => o.Balance)));
+            __builder.AddContent(306, Money(this.CalendarOrders.Sum(o => o.Balance)));
             __builder.AddContent(307, " due");
             __builder.CloseElement();
             __builder.AddMarkupContent(308, "<small b-o4knfzq4z6>Outstanding on scheduled orders.</small>");
@@ -507,7 +507,7 @@ public partial class CustomCakeOrdersPage : ComponentBase
             __builder.AddAttribute(326, "class", "configuration-tabs");
             __builder.AddAttribute(327, "aria-label", "Order settings sections");
             __builder.AddAttribute(328, "b-o4knfzq4z6");
-            foreach (var tab in this.SettingTabs)
+            foreach (var tab in SettingTabs)
             {
                 __builder.OpenElement(329, "button");
                 __builder.AddAttribute(330, "class", tab.Item1 == this._settingsSection ? "active" : null);
@@ -1035,7 +1035,7 @@ public partial class CustomCakeOrdersPage : ComponentBase
                 __builder.AddContent(685, "With your rules: ");
                 __builder.OpenElement(686, "strong");
                 __builder.AddAttribute(687, "b-o4knfzq4z6");
-                __builder.AddContent(688, this.Money(this.DeliveryExample));
+                __builder.AddContent(688, Money(this.DeliveryExample));
                 __builder.CloseElement();
                 __builder.AddContent(689, ". Set the free radius to 0 to charge from the first kilometre.");
                 __builder.CloseElement();
@@ -1285,7 +1285,7 @@ public partial class CustomCakeOrdersPage : ComponentBase
             __builder.AddAttribute(853, "b-o4knfzq4z6");
             __builder.OpenElement(854, "strong");
             __builder.AddAttribute(855, "b-o4knfzq4z6");
-            __builder.AddContent(856, this.Money((this._report?.QuotedSales ?? (default(decimal)))));
+            __builder.AddContent(856, Money((this._report?.QuotedSales ?? (default(decimal)))));
             __builder.CloseElement();
             __builder.OpenElement(857, "span");
             __builder.AddAttribute(858, "b-o4knfzq4z6");
@@ -1360,7 +1360,7 @@ public partial class CustomCakeOrdersPage : ComponentBase
             __builder.AddMarkupContent(902, "<h2 b-o4knfzq4z6>Money to collect</h2>");
             __builder.OpenElement(903, "strong");
             __builder.AddAttribute(904, "b-o4knfzq4z6");
-            __builder.AddContent(905, this.Money((this._report?.Outstanding ?? (default(decimal)))));
+            __builder.AddContent(905, Money((this._report?.Outstanding ?? (default(decimal)))));
             __builder.CloseElement();
             __builder.OpenElement(906, "p");
             __builder.AddAttribute(907, "b-o4knfzq4z6");
@@ -1375,7 +1375,7 @@ public partial class CustomCakeOrdersPage : ComponentBase
             __builder.AddContent(915, "Advances received ");
             __builder.OpenElement(916, "b");
             __builder.AddAttribute(917, "b-o4knfzq4z6");
-            __builder.AddContent(918, this.Money((this._report?.PaymentsReceived ?? (default(decimal)))));
+            __builder.AddContent(918, Money((this._report?.PaymentsReceived ?? (default(decimal)))));
             __builder.CloseElement();
             __builder.CloseElement();
             __builder.OpenElement(919, "span");
@@ -1383,7 +1383,7 @@ public partial class CustomCakeOrdersPage : ComponentBase
             __builder.AddContent(921, "Estimated ingredient cost ");
             __builder.OpenElement(922, "b");
             __builder.AddAttribute(923, "b-o4knfzq4z6");
-            __builder.AddContent(924, this.Money((this._report?.EstimatedCost ?? (default(decimal)))));
+            __builder.AddContent(924, Money((this._report?.EstimatedCost ?? (default(decimal)))));
             __builder.CloseElement();
             __builder.CloseElement();
             __builder.OpenElement(925, "span");
@@ -1392,7 +1392,7 @@ public partial class CustomCakeOrdersPage : ComponentBase
             __builder.OpenElement(928, "b");
             __builder.AddAttribute(929, "class", "positive");
             __builder.AddAttribute(930, "b-o4knfzq4z6");
-            __builder.AddContent(931, this.Money((this._report?.ProjectedGrossMargin ?? (default(decimal)))));
+            __builder.AddContent(931, Money((this._report?.ProjectedGrossMargin ?? (default(decimal)))));
             __builder.CloseElement();
             __builder.CloseElement();
             __builder.CloseElement();
@@ -1608,7 +1608,7 @@ public partial class CustomCakeOrdersPage : ComponentBase
                 __builder.OpenElement(1059, "span");
                 __builder.AddAttribute(1060, "class", "avatar");
                 __builder.AddAttribute(1061, "b-o4knfzq4z6");
-                __builder.AddContent(1062, this.Initials(order.Customer));
+                __builder.AddContent(1062, Initials(order.Customer));
                 __builder.CloseElement();
                 __builder.OpenElement(1063, "div");
                 __builder.AddAttribute(1064, "b-o4knfzq4z6");
@@ -1716,7 +1716,7 @@ public partial class CustomCakeOrdersPage : ComponentBase
                 __builder.OpenElement(1143, "strong");
                 __builder.AddAttribute(1144, "b-o4knfzq4z6");
                 // Orders awaiting outlet sync have no quote yet, so no amount is shown for them.
-                __builder.AddContent(1145, order.Status == "Awaiting outlet sync" ? "Not quoted" : this.Money(order.Total));
+                __builder.AddContent(1145, order.Status == "Awaiting outlet sync" ? "Not quoted" : Money(order.Total));
                 __builder.CloseElement();
                 __builder.CloseElement();
                 __builder.OpenElement(1146, "div");
@@ -1730,7 +1730,7 @@ public partial class CustomCakeOrdersPage : ComponentBase
                 __builder.OpenElement(1151, "strong");
                 __builder.AddAttribute(1152, "class", order.Balance > 0m ? "due" : "paid");
                 __builder.AddAttribute(1153, "b-o4knfzq4z6");
-                __builder.AddContent(1154, order.Status == "Awaiting outlet sync" ? "Awaiting outlet" : this.Money(order.Balance));
+                __builder.AddContent(1154, order.Status == "Awaiting outlet sync" ? "Awaiting outlet" : Money(order.Balance));
                 __builder.CloseElement();
                 __builder.CloseElement();
                 __builder.OpenElement(1155, "button");
@@ -1814,7 +1814,7 @@ public partial class CustomCakeOrdersPage : ComponentBase
             __builder.CloseElement();
             // The mobile error only shows once something has been typed, so an empty field does
             // not show an error.
-            if (this._newMobile.Length > 0 && !this.IsValidMobile(this._newMobile))
+            if (this._newMobile.Length > 0 && !IsValidMobile(this._newMobile))
             {
                 __builder.AddMarkupContent(1209, "<small class=\"intake-error\" b-o4knfzq4z6>Enter a valid Indian mobile starting with 6–9.</small>");
             }
@@ -1829,14 +1829,14 @@ public partial class CustomCakeOrdersPage : ComponentBase
             __builder.OpenElement(1214, "div");
             __builder.AddAttribute(1215, "class", "occasion-grid");
             __builder.AddAttribute(1216, "b-o4knfzq4z6");
-            foreach (var occasion in this.Occasions)
+            foreach (var occasion in Occasions)
             {
                 __builder.OpenElement(1217, "button");
                 __builder.AddAttribute(1218, "class", this._occasion == occasion ? "selected" : null);
                 __builder.AddAttribute<Microsoft.AspNetCore.Components.Web.MouseEventArgs>(1219, "onclick", Microsoft.AspNetCore.Components.EventCallback.Factory.Create<Microsoft.AspNetCore.Components.Web.MouseEventArgs>(this, new System.Action(() => this._occasion = occasion)));
                 __builder.AddAttribute(1220, "b-o4knfzq4z6");
                 __builder.OpenComponent<MudBlazor.MudIcon>(1221);
-                __builder.AddComponentParameter(1222, "Icon", (object)this.IntakeOccasionIcon(occasion));
+                __builder.AddComponentParameter(1222, "Icon", (object)IntakeOccasionIcon(occasion));
                 __builder.AddComponentParameter(1223, "Size", (object)MudBlazor.Size.Small);
                 __builder.CloseComponent();
                 __builder.AddContent(1224, occasion);
@@ -2010,7 +2010,7 @@ public partial class CustomCakeOrdersPage : ComponentBase
                 __builder.CloseElement();
                 // The recipient mobile is checked with the same rule as the customer mobile, and
                 // only once it is non-empty.
-                if (this._newDeliveryMobile.Length > 0 && !this.IsValidMobile(this._newDeliveryMobile))
+                if (this._newDeliveryMobile.Length > 0 && !IsValidMobile(this._newDeliveryMobile))
                 {
                     __builder.AddMarkupContent(1349, "<small class=\"intake-error\" b-o4knfzq4z6>Enter a valid recipient mobile starting with 6–9.</small>");
                 }
