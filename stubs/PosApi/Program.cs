@@ -9,6 +9,7 @@
 //   PosApi:Seed  seed file (default seed.json beside the executable).
 // Example: dotnet run --project stubs/PosApi -- --PosApi:Port=5191
 using PosApi;
+using static PosApi.Api;
 using POS.Shared.Dtos;
 
 var builder = WebApplication.CreateBuilder(args);
@@ -113,14 +114,6 @@ ownerAdmin.MapPut("/settings/currency", (HttpContext http, CurrencySettingsUpser
         : Error(StatusCodes.Status400BadRequest, $"The currency '{model.CurrencyCode.Trim()}' is not supported.");
 });
 
+// Endpoint families added beside this file map themselves here.
+
 app.Run();
-
-static IResult Error(int status, string message) => Results.Json(new { message }, statusCode: status);
-
-static string? BearerToken(HttpContext http)
-{
-    var header = http.Request.Headers.Authorization.ToString();
-    return header.StartsWith("Bearer ", StringComparison.OrdinalIgnoreCase) ? header["Bearer ".Length..].Trim() : null;
-}
-
-static UserRecord CurrentUser(HttpContext http) => (UserRecord)http.Items[typeof(UserRecord)]!;

@@ -16,7 +16,7 @@ namespace PosApi;
 // *Record types add what only the store knows (passwords, tenant of a tax rule, relative dates).
 // ---------------------------------------------------------------------------------------------
 
-public sealed class SeedData
+public sealed partial class SeedData
 {
     public List<ClientTenantDto> Clients { get; set; } = [];
     public List<OutletDto> Outlets { get; set; } = [];
@@ -127,7 +127,7 @@ public sealed record Session(string Token, int UserId, DateTime ExpiresAtUtc);
 // The store.
 // ---------------------------------------------------------------------------------------------
 
-public sealed class Store
+public sealed partial class Store
 {
     public static readonly JsonSerializerOptions SeedJson = new(JsonSerializerDefaults.Web)
     {
@@ -183,8 +183,8 @@ public sealed class Store
         m.UpdatedAtUtc = utcNow;
     }
 
-    private T Read<T>(Func<SeedData, T> read) { lock (_gate) return read(_data); }
-    private T Write<T>(Func<SeedData, T> write) { lock (_gate) return write(_data); }
+    internal T Read<T>(Func<SeedData, T> read) { lock (_gate) return read(_data); }
+    internal T Write<T>(Func<SeedData, T> write) { lock (_gate) return write(_data); }
 
     // --- Sign-in -------------------------------------------------------------------------------
 
