@@ -84,7 +84,7 @@ public sealed class StateRecord
     public List<string> Cities { get; set; } = [];
 }
 
-public sealed class InvoiceRecord
+public sealed partial class InvoiceRecord
 {
     public int Id { get; set; }
     public string InvoiceNumber { get; set; } = string.Empty;
