@@ -91,6 +91,8 @@ namespace Microsoft.Extensions.DependencyInjection
         public static IServiceCollection AddMauiBlazorWebView(this IServiceCollection services)
         {
             services.AddServerSideBlazor();
+            // The web view supplies [SupplyParameterFromQuery] values from the address, as BlazorWebView does.
+            Microsoft.AspNetCore.Components.SupplyParameterFromQueryProviderServiceCollectionExtensions.AddSupplyValueFromQueryProvider(services);
             services.AddOptions<CircuitOptions>().Configure(options =>
             {
                 lock (Microsoft.AspNetCore.Components.WebView.Maui.BlazorWebView.Registered)

@@ -16,7 +16,7 @@ namespace POS.Tests;
 [Collection("Device")]
 public class LayoutAndDashboardTests
 {
-    private static RenderFragment WithUser(ClaimsPrincipal user, RenderFragment content) => builder =>
+    internal static RenderFragment WithUser(ClaimsPrincipal user, RenderFragment content) => builder =>
     {
         builder.OpenComponent<CascadingValue<Task<AuthenticationState>>>(0);
         builder.AddComponentParameter(1, "Value", Task.FromResult(new AuthenticationState(user)));
