@@ -43,6 +43,7 @@ public static class ServiceCollectionExtensions
         services.TryAddScoped<MobileAnnouncementsApiClient>();
         services.TryAddScoped<OutletHubManagementApiClient>();
         services.TryAddScoped<ShiftsApiClient>();
+        services.TryAddScoped<ProductsApiClient>();
         services.TryAddScoped<SubscriptionBillingApiClient>();
         services.TryAddScoped<TableOrdersApiClient>();
         services.TryAddScoped<WorkspaceApiClient>();
