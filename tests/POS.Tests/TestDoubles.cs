@@ -32,3 +32,10 @@ public sealed class SignedInAuth(string token = "session-token", AuthUserDto? us
     public Task RevalidateAsync(CancellationToken cancellationToken = default) => Task.CompletedTask;
     public Task LogoutAsync() => Task.CompletedTask;
 }
+
+/// <summary>Keeps the addresses the panel asks to open instead of opening a browser.</summary>
+public sealed class RecordingPortalLauncher : ISubscriptionPortalLauncher
+{
+    public List<string> Opened { get; } = [];
+    public Task OpenAsync(string portalUrl) { Opened.Add(portalUrl); return Task.CompletedTask; }
+}

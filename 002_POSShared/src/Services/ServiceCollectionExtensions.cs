@@ -42,6 +42,7 @@ public static class ServiceCollectionExtensions
         services.TryAddScoped<JobsheetsApiClient>();
         services.TryAddScoped<MobileAnnouncementsApiClient>();
         services.TryAddScoped<OutletHubManagementApiClient>();
+        services.TryAddScoped<SmsApiClient>();
         services.TryAddScoped<SubscriptionBillingApiClient>();
         services.TryAddScoped<TableOrdersApiClient>();
         services.TryAddScoped<WorkspaceApiClient>();

@@ -4,6 +4,7 @@ using System.Text.Json;
 using Microsoft.AspNetCore.Authorization;
 using Microsoft.AspNetCore.Components;
 using Microsoft.AspNetCore.Components.Rendering;
+using Microsoft.AspNetCore.Components.Routing;
 using Microsoft.AspNetCore.Components.Web;
 using POS.Shared.Dtos;
 
@@ -18,7 +19,7 @@ namespace POS.Shared.Components.Pages;
 [Route("/pricing")]
 [Route("/support")]
 [Route("/contact")]
-public class MarketingSolutionPage : ComponentBase
+public class MarketingSolutionPage : ComponentBase, IDisposable
 {
     /// <summary>
     /// Used only to read the current path when no slug is given.
@@ -737,8 +738,8 @@ public class MarketingSolutionPage : ComponentBase
     });
 
     /// <summary>
-    /// Runs on every parameter update, including navigation between these routes that reuses the
-    /// same instance, so the page is chosen again each time.
+    /// Runs on every parameter update and, through ChoosePageAgain, on every navigation between
+    /// these routes that reuses the same instance, so the page is chosen again each time.
     /// </summary>
     protected override void OnParametersSet()
     {
@@ -759,6 +760,20 @@ public class MarketingSolutionPage : ComponentBase
         // KeyNotFoundException.
         Page = Pages.TryGetValue(key, out var selectedPage) ? selectedPage : Pages["restaurant-pos"];
     }
+
+    /// <summary>
+    /// Between /pricing, /support and /contact the Slug parameter stays null, so Blazor does not
+    /// set parameters again; the page is chosen again when the location changes.
+    /// </summary>
+    protected override void OnInitialized() => Navigation.LocationChanged += ChoosePageAgain;
+
+    private void ChoosePageAgain(object? sender, LocationChangedEventArgs e) => _ = InvokeAsync(() =>
+    {
+        OnParametersSet();
+        StateHasChanged();
+    });
+
+    public void Dispose() => Navigation.LocationChanged -= ChoosePageAgain;
 
     private static IReadOnlyDictionary<string, MarketingPage> BuildPages()
     {
