@@ -241,9 +241,10 @@ public sealed partial class Store
 
     public PlatformBillingOverview PlatformOverview(PlatformBillingFilter filter) => Read(d =>
     {
-        var rows = PlatformRows(d, filter);
+        var matching = PlatformRows(d, filter);
+        var rows = matching.Select(m => m.Row).ToList();
         var captured = rows.Where(r => CapturedStatuses.Contains(r.Status)).ToList();
-        var invoiced = rows.Where(r => r.InvoiceNumber.Length > 0).Select(r => ToCheckout(d, d.SubscriptionCheckouts.First(c => c.Id == r.Id))).ToList();
+        var invoiced = matching.Where(m => m.Row.InvoiceNumber.Length > 0).Select(m => m.Checkout).ToList();
         var refunds = captured.Where(r => r.Status == "Refunded").ToList();
         var gross = captured.Sum(r => r.Captured);
         var refunded = refunds.Sum(r => r.Refunded ?? 0);
@@ -271,7 +272,7 @@ public sealed partial class Store
     public byte[] PlatformExport(PlatformBillingFilter filter) => Read(d =>
     {
         var csv = new StringBuilder("Client,Client code,Plan,Cycle,Recorded (India time),Status,Invoice,Payment,Currency,Order total,Captured,Refunded,Email,SMS\n");
-        foreach (var r in PlatformRows(d, filter))
+        foreach (var (r, _) in PlatformRows(d, filter))
         {
             string[] cells =
             [
@@ -331,41 +332,43 @@ public sealed partial class Store
         return JsonSerializer.Serialize(entries);
     }
 
-    /// <summary>The payment rows of every workspace that match the filter, newest first.</summary>
-    private List<PlatformBillingPayment> PlatformRows(SeedData d, PlatformBillingFilter f) => d.SubscriptionCheckouts
-        .Select(c => (Record: c, Checkout: ToCheckout(d, c), Client: d.Clients.FirstOrDefault(x => x.Id == c.ClientTenantId)))
-        .Where(x => x.Record.IsTestMode == f.TestMode && x.Checkout.Currency.Equals(f.Currency, StringComparison.OrdinalIgnoreCase))
-        .Select(x => new PlatformBillingPayment
-        {
-            Id = x.Record.Id,
-            ClientTenantId = x.Record.ClientTenantId,
-            ClientCode = x.Client?.Code ?? "",
-            ClientName = x.Client?.Name ?? "",
-            PlanName = x.Checkout.PlanName,
-            BillingCycle = x.Record.BillingCycle,
-            RecordedAt = x.Checkout.PaidAt ?? x.Checkout.CreatedAt,
-            Status = x.Record.Status,
-            InvoiceNumber = x.Record.InvoiceNumber,
-            PaymentId = x.Record.PaymentId,
-            Total = x.Checkout.Total,
-            Captured = CapturedStatuses.Contains(x.Record.Status) ? x.Checkout.Total : 0,
-            Refunded = x.Checkout.RefundedTotal ?? 0,
-            EmailStatus = NoticeStatus(d, x.Record.Id, "Email"),
-            SmsStatus = NoticeStatus(d, x.Record.Id, "SMS"),
-        })
-        .Where(r => f.From is null || DateOnly.FromDateTime(r.RecordedAt + IndiaOffset) >= f.From)
-        .Where(r => f.To is null || DateOnly.FromDateTime(r.RecordedAt + IndiaOffset) <= f.To)
-        .Where(r => f.ClientTenantId is null || r.ClientTenantId == f.ClientTenantId)
-        .Where(r => f.Status.Length == 0 || r.Status.Equals(f.Status, StringComparison.OrdinalIgnoreCase))
-        .Where(r => f.PlanCode.Length == 0 || d.SubscriptionCheckouts.First(c => c.Id == r.Id).PlanCode.Equals(f.PlanCode, StringComparison.OrdinalIgnoreCase))
-        .Where(r => f.BillingCycle.Length == 0 || r.BillingCycle.Equals(f.BillingCycle, StringComparison.OrdinalIgnoreCase))
-        .Where(r => (f.MinAmount is null || r.Total >= f.MinAmount) && (f.MaxAmount is null || r.Total <= f.MaxAmount))
-        .Where(r => f.Search.Trim().Length == 0 || new[]
+    /// <summary>The payment rows of every workspace that match the filter, newest first, with their checkouts.</summary>
+    private List<(PlatformBillingPayment Row, SubscriptionCheckoutDto Checkout)> PlatformRows(SeedData d, PlatformBillingFilter f)
+    {
+        var search = f.Search.Trim();
+        return d.SubscriptionCheckouts
+            .Select(c => (Record: c, Checkout: ToCheckout(d, c), Client: d.Clients.FirstOrDefault(x => x.Id == c.ClientTenantId)))
+            .Where(x => x.Record.IsTestMode == f.TestMode && x.Checkout.Currency.Equals(f.Currency, StringComparison.OrdinalIgnoreCase))
+            .Where(x => f.ClientTenantId is null || x.Record.ClientTenantId == f.ClientTenantId)
+            .Where(x => f.Status.Length == 0 || x.Record.Status.Equals(f.Status, StringComparison.OrdinalIgnoreCase))
+            .Where(x => f.PlanCode.Length == 0 || x.Record.PlanCode.Equals(f.PlanCode, StringComparison.OrdinalIgnoreCase))
+            .Where(x => f.BillingCycle.Length == 0 || x.Record.BillingCycle.Equals(f.BillingCycle, StringComparison.OrdinalIgnoreCase))
+            .Where(x => (f.MinAmount is null || x.Checkout.Total >= f.MinAmount) && (f.MaxAmount is null || x.Checkout.Total <= f.MaxAmount))
+            .Where(x => search.Length == 0 || new[] { x.Client?.Name, x.Client?.Code, x.Record.InvoiceNumber, x.Record.PaymentId, x.Record.ProviderOrderId }
+                .Any(v => v?.Contains(search, StringComparison.OrdinalIgnoreCase) == true))
+            .Select(x => (Row: new PlatformBillingPayment
             {
-                r.ClientName, r.ClientCode, r.InvoiceNumber, r.PaymentId, d.SubscriptionCheckouts.First(c => c.Id == r.Id).ProviderOrderId
-            }.Any(v => v.Contains(f.Search.Trim(), StringComparison.OrdinalIgnoreCase)))
-        .OrderByDescending(r => r.RecordedAt)
-        .ToList();
+                Id = x.Record.Id,
+                ClientTenantId = x.Record.ClientTenantId,
+                ClientCode = x.Client?.Code ?? "",
+                ClientName = x.Client?.Name ?? "",
+                PlanName = x.Checkout.PlanName,
+                BillingCycle = x.Record.BillingCycle,
+                RecordedAt = x.Checkout.PaidAt ?? x.Checkout.CreatedAt,
+                Status = x.Record.Status,
+                InvoiceNumber = x.Record.InvoiceNumber,
+                PaymentId = x.Record.PaymentId,
+                Total = x.Checkout.Total,
+                Captured = CapturedStatuses.Contains(x.Record.Status) ? x.Checkout.Total : 0,
+                Refunded = x.Checkout.RefundedTotal ?? 0,
+                EmailStatus = NoticeStatus(d, x.Record.Id, "Email"),
+                SmsStatus = NoticeStatus(d, x.Record.Id, "SMS"),
+            }, x.Checkout))
+            .Where(x => f.From is null || DateOnly.FromDateTime(x.Row.RecordedAt + IndiaOffset) >= f.From)
+            .Where(x => f.To is null || DateOnly.FromDateTime(x.Row.RecordedAt + IndiaOffset) <= f.To)
+            .OrderByDescending(x => x.Row.RecordedAt)
+            .ToList();
+    }
 
     private static string NoticeStatus(SeedData d, Guid checkoutId, string channel)
         => d.PaymentNotifications.FirstOrDefault(n => n.CheckoutId == checkoutId && n.Channel == channel)?.Status ?? "Not queued";
