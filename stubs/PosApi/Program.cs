@@ -117,5 +117,6 @@ ownerAdmin.MapPut("/settings/currency", (HttpContext http, CurrencySettingsUpser
 // Endpoint families added beside this file map themselves here.
 secured.MapReports(store);
 app.MapCatalogue(secured, store);
+secured.MapPlatform(store);
 
 app.Run();

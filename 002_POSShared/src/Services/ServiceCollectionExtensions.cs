@@ -44,6 +44,7 @@ public static class ServiceCollectionExtensions
         services.TryAddScoped<OutletHubManagementApiClient>();
         services.TryAddScoped<ShiftsApiClient>();
         services.TryAddScoped<ProductsApiClient>();
+        services.TryAddScoped<SmsApiClient>();
         services.TryAddScoped<SubscriptionBillingApiClient>();
         services.TryAddScoped<TableOrdersApiClient>();
         services.TryAddScoped<WorkspaceApiClient>();
