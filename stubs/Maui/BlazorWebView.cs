@@ -91,6 +91,9 @@ namespace Microsoft.Extensions.DependencyInjection
         public static IServiceCollection AddMauiBlazorWebView(this IServiceCollection services)
         {
             services.AddServerSideBlazor();
+            // Supplies [SupplyParameterFromQuery] values (e.g. ?key= on /cake-order), as the real
+            // BlazorWebView does; AddServerSideBlazor alone does not register that provider.
+            services.AddRazorComponents();
             services.AddOptions<CircuitOptions>().Configure(options =>
             {
                 lock (Microsoft.AspNetCore.Components.WebView.Maui.BlazorWebView.Registered)

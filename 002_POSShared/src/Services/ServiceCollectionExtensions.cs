@@ -33,6 +33,7 @@ public static class ServiceCollectionExtensions
         services.TryAddScoped<CaptainSyncApiClient>();
         services.TryAddScoped<CustomerDocumentsApiClient>();
         services.TryAddScoped<CustomerLinksApiClient>();
+        services.TryAddScoped<CustomOrdersApiClient>();
         services.TryAddScoped<DemoRequestsApiClient>();
         services.TryAddScoped<DeviceSessionsApiClient>();
         services.TryAddScoped<DigitalMenusApiClient>();
@@ -42,6 +43,7 @@ public static class ServiceCollectionExtensions
         services.TryAddScoped<JobsheetsApiClient>();
         services.TryAddScoped<MobileAnnouncementsApiClient>();
         services.TryAddScoped<OutletHubManagementApiClient>();
+        services.TryAddScoped<ProductsApiClient>();
         services.TryAddScoped<SubscriptionBillingApiClient>();
         services.TryAddScoped<TableOrdersApiClient>();
         services.TryAddScoped<WorkspaceApiClient>();

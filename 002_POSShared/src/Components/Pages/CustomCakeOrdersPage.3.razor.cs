@@ -266,6 +266,9 @@ public partial class CustomCakeOrdersPage : ComponentBase
         int Progress, string AssignedTo);
     private sealed class FlavourEditor
     {
+        public int Id { get; set; }
+        public int SortOrder { get; set; }
+        public bool Active { get; set; } = true;
         public string Name { get; set; } = "";
         /// <summary>
         /// Nullable, so a flavour with no flat price stays distinct from one priced at zero.
@@ -275,6 +278,9 @@ public partial class CustomCakeOrdersPage : ComponentBase
     }
     private sealed class SizeEditor
     {
+        public int Id { get; set; }
+        public int SortOrder { get; set; }
+        public bool Active { get; set; } = true;
         public string Label { get; set; } = "";
         /// <summary>
         /// New size rows start at 1 kg serving 12.

@@ -14,13 +14,13 @@ public partial class CustomCakeOrdersPage : ComponentBase
 {
     private sealed partial record CakeOrder
     {
-        public string Fulfilment { get; init; }
-        public decimal Total { get; init; }
-        public decimal Balance { get; init; }
-        public int Completion { get; init; }
-        public string NextStep { get; init; }
-        public int Progress { get; init; }
-        public string AssignedTo { get; init; }
+        public string Fulfilment { get; init; } = Fulfilment;
+        public decimal Total { get; init; } = Total;
+        public decimal Balance { get; init; } = Balance;
+        public int Completion { get; init; } = Completion;
+        public string NextStep { get; init; } = NextStep;
+        public int Progress { get; init; } = Progress;
+        public string AssignedTo { get; init; } = AssignedTo;
     }
 
     private sealed record ProductionTask(string Lane, CakeOrder Order, string Due, string Owner, string Note, string Risk);

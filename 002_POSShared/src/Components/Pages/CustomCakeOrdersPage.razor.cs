@@ -97,11 +97,11 @@ public partial class CustomCakeOrdersPage : ComponentBase
             __builder.AddMarkupContent(55, "<small b-o4knfzq4z6>New enquiries</small>");
             __builder.OpenElement(56, "strong");
             __builder.AddAttribute(57, "b-o4knfzq4z6");
-            __builder.AddContent(58, this.Orders.Count(o => o.Status == "New enquiry"));
+            __builder.AddContent(58, this.Orders.Count(o => o.Status == "Enquiry"));
             __builder.CloseElement();
             __builder.OpenElement(59, "em");
             __builder.AddAttribute(60, "b-o4knfzq4z6");
-            __builder.AddContent(61, this.Orders.Count(o => o.Status == "New enquiry" && o.Est == "To quote"));
+            __builder.AddContent(61, this.Orders.Count(o => o.Status == "Enquiry" && o.Est == "To quote"));
             __builder.AddContent(62, " need a quote");
             __builder.CloseElement();
             __builder.CloseElement();
@@ -160,11 +160,11 @@ public partial class CustomCakeOrdersPage : ComponentBase
             __builder.AddMarkupContent(103, "<small b-o4knfzq4z6>In production</small>");
             __builder.OpenElement(104, "strong");
             __builder.AddAttribute(105, "b-o4knfzq4z6");
-            __builder.AddContent(106, this.Orders.Count(o => o.Status == "Confirmed" || o.Status == "In production"));
+            __builder.AddContent(106, this.Orders.Count(o => o.Status == "Confirmed" || o.Status == "Production"));
             __builder.CloseElement();
             __builder.OpenElement(107, "em");
             __builder.AddAttribute(108, "b-o4knfzq4z6");
-            __builder.AddContent(109, this.Orders.Count(o => o.Status == "Design proof sent"));
+            __builder.AddContent(109, this.Orders.Count(o => o.Status == "ProofApproval"));
             __builder.AddContent(110, " proofs awaiting approval");
             __builder.CloseElement();
             __builder.CloseElement();
@@ -463,7 +463,7 @@ public partial class CustomCakeOrdersPage : ComponentBase
             __builder.AddAttribute(296, "b-o4knfzq4z6");
             __builder.OpenElement(297, "b");
             __builder.AddAttribute(298, "b-o4knfzq4z6");
-            __builder.AddContent(299, this.CalendarOrders.Count(o => o.Status == "Design proof sent"));
+            __builder.AddContent(299, this.CalendarOrders.Count(o => o.Status == "ProofApproval"));
             __builder.AddContent(300, " proofs pending");
             __builder.CloseElement();
             __builder.AddMarkupContent(301, "<small b-o4knfzq4z6>For the selected seven days.</small>");
@@ -1412,14 +1412,14 @@ public partial class CustomCakeOrdersPage : ComponentBase
             // Each inbox shortcut sets a status filter and clears the date range, so the list
             // matches the count shown on the button.
             __builder.AddAttribute<Microsoft.AspNetCore.Components.Web.MouseEventArgs>(940, "onclick", Microsoft.AspNetCore.Components.EventCallback.Factory.Create<Microsoft.AspNetCore.Components.Web.MouseEventArgs>(this, new System.Action(() => {
-                this._statusFilter = "New enquiry";
+                this._statusFilter = "Enquiry";
                 this._from = null;
                 this._to = null;
             }
 )));
             __builder.AddAttribute(941, "b-o4knfzq4z6");
             __builder.AddMarkupContent(942, "New requests · ");
-            __builder.AddContent(943, this.Orders.Count(order => order.Status == "New enquiry"));
+            __builder.AddContent(943, this.Orders.Count(order => order.Status == "Enquiry"));
             __builder.CloseElement();
             __builder.OpenElement(944, "button");
             __builder.AddAttribute<Microsoft.AspNetCore.Components.Web.MouseEventArgs>(945, "onclick", Microsoft.AspNetCore.Components.EventCallback.Factory.Create<Microsoft.AspNetCore.Components.Web.MouseEventArgs>(this, new System.Action(() => {
@@ -1434,14 +1434,14 @@ public partial class CustomCakeOrdersPage : ComponentBase
             __builder.CloseElement();
             __builder.OpenElement(949, "button");
             __builder.AddAttribute<Microsoft.AspNetCore.Components.Web.MouseEventArgs>(950, "onclick", Microsoft.AspNetCore.Components.EventCallback.Factory.Create<Microsoft.AspNetCore.Components.Web.MouseEventArgs>(this, new System.Action(() => {
-                this._statusFilter = "Ready for collection";
+                this._statusFilter = "Ready";
                 this._from = null;
                 this._to = null;
             }
 )));
             __builder.AddAttribute(951, "b-o4knfzq4z6");
             __builder.AddMarkupContent(952, "Ready for handover · ");
-            __builder.AddContent(953, this.Orders.Count(order => order.Status is "Ready for collection" or "Out for delivery"));
+            __builder.AddContent(953, this.Orders.Count(order => order.Status is "Ready" or "OutForDelivery"));
             __builder.CloseElement();
             __builder.OpenElement(954, "button");
             __builder.AddAttribute<Microsoft.AspNetCore.Components.Web.MouseEventArgs>(955, "onclick", Microsoft.AspNetCore.Components.EventCallback.Factory.Create<Microsoft.AspNetCore.Components.Web.MouseEventArgs>(this, new System.Action(() => {
