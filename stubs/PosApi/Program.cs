@@ -118,5 +118,6 @@ ownerAdmin.MapPut("/settings/currency", (HttpContext http, CurrencySettingsUpser
 secured.MapReports(store);
 app.MapCatalogue(secured, store);
 secured.MapPlatform(store);
+app.MapCustomOrders(secured, store);
 
 app.Run();

@@ -33,6 +33,7 @@ public static class ServiceCollectionExtensions
         services.TryAddScoped<CaptainSyncApiClient>();
         services.TryAddScoped<CustomerDocumentsApiClient>();
         services.TryAddScoped<CustomerLinksApiClient>();
+        services.TryAddScoped<CustomOrdersApiClient>();
         services.TryAddScoped<DemoRequestsApiClient>();
         services.TryAddScoped<DeviceSessionsApiClient>();
         services.TryAddScoped<DigitalMenusApiClient>();
