@@ -115,5 +115,6 @@ ownerAdmin.MapPut("/settings/currency", (HttpContext http, CurrencySettingsUpser
 });
 
 // Endpoint families added beside this file map themselves here.
+secured.MapFinancialAccounts(store);
 
 app.Run();

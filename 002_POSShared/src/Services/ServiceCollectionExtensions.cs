@@ -36,6 +36,7 @@ public static class ServiceCollectionExtensions
         services.TryAddScoped<DemoRequestsApiClient>();
         services.TryAddScoped<DeviceSessionsApiClient>();
         services.TryAddScoped<DigitalMenusApiClient>();
+        services.TryAddScoped<FinancialAccountsApiClient>();
         services.TryAddScoped<GrnApiClient>();
         services.TryAddScoped<GstComplianceApiClient>();
         services.TryAddScoped<InventoryApiClient>();
