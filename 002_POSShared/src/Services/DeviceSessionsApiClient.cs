@@ -36,9 +36,9 @@ public sealed class DeviceSessionsApiClient
         try
         {
             var http = await Client;
-            // The response is disposed without its status being checked, so any completed request
-            // is reported as success; only thrown exceptions become failures.
             using var response = await http.PostAsJsonAsync($"{DeviceSessionsApiPath}/{id}/revoke", new RevokeDeviceSessionRequestDto { Reason = reason }, cancellationToken);
+            // A refused revocation throws here, so it comes back as a failure with the API's message.
+            await ApiClientHelper.EnsureSuccessOrThrowFriendlyAsync(response);
             return ApiResult<bool>.Success(true);
         }
         catch (Exception ex) { return ApiResult<bool>.Failure(ex.Message, "Session revocation failed"); }
