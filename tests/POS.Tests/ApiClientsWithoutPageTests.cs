@@ -1,4 +1,5 @@
 using System.Net;
+using Microsoft.Extensions.DependencyInjection;
 using POS.Shared.Dtos;
 using POS.Shared.Exceptions;
 using POS.Shared.Services;
@@ -178,5 +179,32 @@ public class ApiClientsWithoutPageTests
 
         await client.GetPageAsync("IMEI 3", 1, null!, "Received", 2, 25);
         Assert.Equal("GET /api/jobsheets/page?search=IMEI%203&outletId=1&paymentStatus=All&jobsheetStatus=Received&pageNumber=2&pageSize=25", Sent);
+    }
+}
+
+/// <summary>The services of the library that no page here opens, as the program registers them.</summary>
+[Collection("Device")]
+public class LibraryServiceRegistrationTests
+{
+    [Theory]
+    [InlineData(typeof(TableOrdersApiClient))]
+    [InlineData(typeof(GrnApiClient))]
+    [InlineData(typeof(GstComplianceApiClient))]
+    [InlineData(typeof(DemoRequestsApiClient))]
+    [InlineData(typeof(DeviceSessionsApiClient))]
+    [InlineData(typeof(OutletHubManagementApiClient))]
+    [InlineData(typeof(CaptainSyncApiClient))]
+    [InlineData(typeof(CustomerLinksApiClient))]
+    [InlineData(typeof(CustomerDocumentsApiClient))]
+    [InlineData(typeof(WorkspaceApiClient))]
+    [InlineData(typeof(FinancialAccountsApiClient))]
+    [InlineData(typeof(ProductCatalogPageCache))]
+    [InlineData(typeof(WorkspaceIdentityService))]
+    [InlineData(typeof(CurrencyDisplayService))]
+    public async Task The_program_provides_the_service(Type service)
+    {
+        using var scope = (await SignInTests.StartProgramAsync()).CreateScope();
+
+        Assert.NotNull(scope.ServiceProvider.GetService(service));
     }
 }

@@ -23,6 +23,7 @@ public static class ServiceCollectionExtensions
 
         services.TryAddScoped<CurrencyDisplayService>();
         services.TryAddScoped<WorkspaceIdentityService>();
+        services.TryAddScoped<ProductCatalogPageCache>();
 
         services.TryAddScoped<AuthApiClient>();
         services.TryAddScoped<OwnerAdminApiClient>();
