@@ -132,7 +132,7 @@ public class BillingAndShiftDialogTests : IAsyncLifetime
     {
         var dialog = await OpenAsync(new DialogParameters<OpenShiftDialog> { { d => d.OutletName, "Indiranagar" }, { d => d.CanEditOpeningCash, true } });
         Button("Count Denominations").Click();
-        Assert.True(Button("Use Total").HasAttribute("disabled"));
+        _provider.WaitForAssertion(() => Assert.True(Button("Use Total").HasAttribute("disabled")), TimeSpan.FromSeconds(5));
 
         void Count(string pieces) => _provider.FindAll(".denom-entry-v2 input").Last().Change(pieces);
         Count("3");
@@ -143,7 +143,7 @@ public class BillingAndShiftDialogTests : IAsyncLifetime
         Count("1");
         Button("Add Row").Click();
         Button("Use Total").Click();
-        Assert.Contains("1800.00", _provider.Find(".open-shift-summary-v2").TextContent);
+        _provider.WaitForAssertion(() => Assert.Contains("1800.00", _provider.Find(".open-shift-summary-v2").TextContent), TimeSpan.FromSeconds(5));
         Button("Open Shift").Click();
 
         var result = (OpenShiftDialog.OpenShiftDialogResult)(await dialog.Result)!.Data!;

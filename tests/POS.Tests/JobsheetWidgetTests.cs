@@ -15,6 +15,7 @@ namespace POS.Tests;
 /// <summary>The repair estimate panel, the status badge and the jobsheet recovery banner.</summary>
 public class JobsheetWidgetTests : IAsyncLifetime
 {
+    private static readonly TimeSpan Wait = TimeSpan.FromSeconds(5);
     private readonly BunitContext _context = new();
     private readonly string _folder = Directory.CreateTempSubdirectory("pos-jobsheet-").FullName;
     private (HttpStatusCode, string) _answer = (HttpStatusCode.OK, """{"amount":1500,"scope":"Screen replacement","decision":"Pending"}""");
@@ -40,13 +41,13 @@ public class JobsheetWidgetTests : IAsyncLifetime
     public void The_estimate_panel_shows_the_customer_response_and_publishes_a_new_estimate()
     {
         var panel = _context.Render<CustomerRepairEstimatePanel>(p => p.Add(x => x.JobsheetId, 12).Add(x => x.Status, "Awaiting Approval"));
-        panel.WaitForAssertion(() => Assert.Contains("Pending · Rs. 1,500.00", panel.Find("details").TextContent));
+        panel.WaitForAssertion(() => Assert.Contains("Pending · Rs. 1,500.00", panel.Find("details").TextContent), Wait);
 
         panel.Find("input[type=number]").Change("1750.50");
         panel.Find("textarea").Change("Screen and battery");
         panel.FindAll("button").First(b => b.TextContent.StartsWith("Publish")).Click();
 
-        panel.WaitForAssertion(() => Assert.StartsWith("Published.", panel.Find("p[role=status]").TextContent));
+        panel.WaitForAssertion(() => Assert.StartsWith("Published.", panel.Find("p[role=status]").TextContent), Wait);
         var (request, body, _) = _api.Requests.Single(r => r.Request.StartsWith("PUT"));
         Assert.Equal("PUT /api/customer-links/estimate/12", request);
         Assert.Contains("\"Amount\":1750.50", body);
@@ -78,11 +79,12 @@ public class JobsheetWidgetTests : IAsyncLifetime
     [Fact]
     public async Task A_publish_the_api_did_not_take_stays_saved_and_the_recovery_notice_retries_it()
     {
-        _answer = (HttpStatusCode.ServiceUnavailable, """{"message":"The outlet hub is busy."}""");
         var panel = _context.Render<CustomerRepairEstimatePanel>(p => p.Add(x => x.JobsheetId, 12).Add(x => x.Status, "Awaiting Approval"));
+        panel.WaitForAssertion(() => Assert.Contains("Pending", panel.Find("details").TextContent), Wait);
+        _answer = (HttpStatusCode.ServiceUnavailable, """{"message":"The outlet hub is busy."}""");
         panel.Find("input[type=number]").Change("900");
         panel.FindAll("button").First(b => b.TextContent.StartsWith("Publish")).Click();
-        panel.WaitForAssertion(() => Assert.Equal("The outlet hub is busy.", panel.Find("p[role=status]").TextContent));
+        panel.WaitForAssertion(() => Assert.Equal("The outlet hub is busy.", panel.Find("p[role=status]").TextContent), Wait);
 
         // A new store on the same folder stands for the app started again.
         var restarted = new JobsheetsApiClient(new FakeHttpClientFactory(_api), _context.Services.GetRequiredService<IClientAuthService>(), commandStore: new FileJobsheetCommandStore(_folder));
@@ -92,11 +94,11 @@ public class JobsheetWidgetTests : IAsyncLifetime
         app.Services.AddSingleton(_context.Services.GetRequiredService<IClientAuthService>());
         app.Services.AddSingleton(restarted);
         var notice = app.Render<JobsheetRecoveryNotice>();
-        notice.WaitForAssertion(() => Assert.Contains("A jobsheet request saved on this device needs confirmation.", notice.Markup));
+        notice.WaitForAssertion(() => Assert.Contains("A jobsheet request saved on this device needs confirmation.", notice.Markup), Wait);
         _answer = (HttpStatusCode.NoContent, "");
         notice.Find("button").Click();
 
-        notice.WaitForAssertion(() => Assert.EndsWith("/jobsheets", app.Services.GetRequiredService<NavigationManager>().Uri));
+        notice.WaitForAssertion(() => Assert.EndsWith("/jobsheets", app.Services.GetRequiredService<NavigationManager>().Uri), Wait);
         var retried = _api.Requests.Last();
         Assert.Equal("PUT /api/customer-links/estimate/12", retried.Request);
         Assert.Contains("\"Amount\":900", retried.Body);

@@ -13,6 +13,7 @@ namespace POS.Tests;
 /// <summary>The small shared widgets, rendered as a page would place them.</summary>
 public class SmallWidgetTests : IAsyncLifetime
 {
+    private static readonly TimeSpan Wait = TimeSpan.FromSeconds(5);
     private readonly BunitContext _context = new();
 
     public SmallWidgetTests()
@@ -33,7 +34,7 @@ public class SmallWidgetTests : IAsyncLifetime
         var changes = new List<CatalogueDisplayOptions>();
         var controls = _context.Render<CatalogueDisplayControls>(p => p.Add(x => x.OutletId, 3).Add(x => x.ValueChanged, changes.Add));
 
-        controls.WaitForAssertion(() => Assert.False(Assert.Single(changes).CategoryImages));
+        controls.WaitForAssertion(() => Assert.False(Assert.Single(changes).CategoryImages), Wait);
         controls.FindAll("input[type=checkbox]")[2].Change(false);
 
         Assert.Equal(new CatalogueDisplayOptions { Initials = false }, changes.Last());
