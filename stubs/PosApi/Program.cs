@@ -119,5 +119,6 @@ secured.MapReports(store);
 app.MapCatalogue(secured, store);
 secured.MapPlatform(store);
 app.MapCustomOrders(secured, store);
+secured.MapFinancialAccounts(store);
 
 app.Run();

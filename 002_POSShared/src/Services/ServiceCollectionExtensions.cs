@@ -23,6 +23,7 @@ public static class ServiceCollectionExtensions
 
         services.TryAddScoped<CurrencyDisplayService>();
         services.TryAddScoped<WorkspaceIdentityService>();
+        services.TryAddScoped<ProductCatalogPageCache>();
 
         services.TryAddScoped<AuthApiClient>();
         services.TryAddScoped<OwnerAdminApiClient>();
@@ -37,6 +38,7 @@ public static class ServiceCollectionExtensions
         services.TryAddScoped<DemoRequestsApiClient>();
         services.TryAddScoped<DeviceSessionsApiClient>();
         services.TryAddScoped<DigitalMenusApiClient>();
+        services.TryAddScoped<FinancialAccountsApiClient>();
         services.TryAddScoped<GrnApiClient>();
         services.TryAddScoped<GstComplianceApiClient>();
         services.TryAddScoped<InventoryApiClient>();
