@@ -4,7 +4,9 @@ using Bunit;
 using Microsoft.AspNetCore.Components;
 using Microsoft.AspNetCore.Components.Authorization;
 using Microsoft.Extensions.DependencyInjection;
+using Microsoft.JSInterop;
 using MudBlazor.Services;
+using POS.Shared.Components.Common;
 using POS.Shared.Components.Pages;
 using POS.Shared.Components.Shared;
 using POS.Shared.Dtos;
@@ -64,5 +66,32 @@ public class LayoutAndDashboardTests
         Assert.Contains(expected.TodayInvoices.ToString(), page.Find(".dashboard-today-invoices").TextContent);
         Assert.Contains(expected.ActiveOutlets.ToString(), page.Find(".dashboard-active-outlets").TextContent);
         Assert.True(expected.TodayInvoices > 0);
+    }
+
+    [Fact]
+    public async Task A_saved_stock_request_shows_its_notice_and_stays_saved_when_the_retry_fails()
+    {
+        var program = await SignInTests.StartProgramAsync();
+        using var scope = program.CreateScope();
+        var auth = scope.ServiceProvider.GetRequiredService<IClientAuthService>();
+        await auth.LoginAsync(new LoginRequestDto { UserName = "owner", Password = "Owner@123" });
+        using var context = new BunitContext();
+        context.Services.AddMudServices();
+        context.Services.AddSingleton(auth);
+        context.Services.AddSingleton(scope.ServiceProvider.GetRequiredService<IHttpClientFactory>());
+        context.Services.AddScoped<InventoryApiClient>();
+        var module = context.JSInterop.SetupModule("./_content/POS.Shared/billing-recovery.js");
+        module.Setup<PendingInventoryCommand?>("read", _ => true).SetResult(new PendingInventoryCommand
+        {
+            Id = Guid.NewGuid(), Method = "POST", Path = "dispatch", Request = System.Text.Json.JsonSerializer.SerializeToElement(new { quantity = 2 }), SavedAt = new DateTime(2026, 12, 1, 9, 30, 0, DateTimeKind.Utc)
+        });
+
+        var notice = context.Render<InventoryRecoveryNotice>();
+        notice.WaitForAssertion(() => Assert.Contains("A stock request is awaiting confirmation.", notice.Markup));
+        await notice.Find("button").ClickAsync(new());
+
+        notice.WaitForAssertion(() => Assert.Contains("HTTP 404", notice.Markup));
+        Assert.Empty(module.Invocations.Where(i => i.Identifier == "remove"));
+        Assert.Contains("01 Dec", notice.Markup);
     }
 }

@@ -16,7 +16,8 @@ public static class ApiClientHelper
         {
             return ApiResult<T>.Success(await operation());
         }
-        catch (HttpRequestException ex) when (ex.StatusCode is null)
+        catch (HttpRequestException ex) when (ex.HttpRequestError is HttpRequestError.ConnectionError
+            or HttpRequestError.NameResolutionError or HttpRequestError.SecureConnectionError or HttpRequestError.ProxyTunnelError)
         {
             return ApiResult<T>.Unavailable($"{title}: the POS API could not be reached. {ex.Message}", title);
         }
