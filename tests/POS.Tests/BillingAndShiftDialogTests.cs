@@ -134,15 +134,16 @@ public class BillingAndShiftDialogTests : IAsyncLifetime
         Button("Count Denominations").Click();
         _provider.WaitForAssertion(() => Assert.True(Button("Use Total").HasAttribute("disabled")), TimeSpan.FromSeconds(5));
 
-        void Count(string pieces) => _provider.FindAll(".denom-entry-v2 input").Last().Change(pieces);
-        Count("3");
-        Button("Add Row").Click();
-        _provider.FindAll(".denom-picker-v2 button").First(b => b.TextContent == "₹100.00").Click();
-        Count("2");
-        Button("Add Row").Click();
-        Count("1");
-        Button("Add Row").Click();
-        Button("Use Total").Click();
+        // Awaited so each change has been handled before the next; the counter's Use Total closes it.
+        Task Count(string pieces) => _provider.FindAll(".denom-entry-v2 input").Last().ChangeAsync(new() { Value = pieces });
+        await Count("3");
+        await Button("Add Row").ClickAsync(new());
+        await _provider.FindAll(".denom-picker-v2 button").First(b => b.TextContent == "₹100.00").ClickAsync(new());
+        await Count("2");
+        await Button("Add Row").ClickAsync(new());
+        await Count("1");
+        await Button("Add Row").ClickAsync(new());
+        await Button("Use Total").ClickAsync(new());
         _provider.WaitForAssertion(() => Assert.Contains("1800.00", _provider.Find(".open-shift-summary-v2").TextContent), TimeSpan.FromSeconds(5));
         Button("Open Shift").Click();
 

@@ -10,7 +10,11 @@ public static class TestHost
 {
     [ModuleInitializer]
     internal static void UseTemporaryDeviceStorage()
-        => Environment.SetEnvironmentVariable("Maui__DataFolder", Directory.CreateTempSubdirectory("pos-tests-").FullName);
+    {
+        Environment.SetEnvironmentVariable("Maui__DataFolder", Directory.CreateTempSubdirectory("pos-tests-").FullName);
+        // Renders wait on the stand-in over HTTP; a slow machine gets time before a wait fails.
+        Bunit.BunitContext.DefaultWaitTimeout = TimeSpan.FromSeconds(15);
+    }
 
     private static readonly Lazy<string> Api = new(() =>
     {
