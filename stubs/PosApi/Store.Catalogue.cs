@@ -4,6 +4,7 @@ using System.Security.Cryptography;
 using System.Text.Json;
 using System.Text.Json.Serialization;
 using POS.Shared.Dtos;
+using SkiaSharp;
 
 namespace PosApi;
 
@@ -295,8 +296,8 @@ public sealed partial class Store
         VisibleProduct(d, user, id) is { } product ? SetPhoto(d, product, change) : (null, 404, "The product was not found."));
 
     /// <summary>
-    /// The change must name the photo it replaces (its hash, or none). The stand-in keeps the upload
-    /// as sent, so it must already be a JPEG thumbnail within the photo limit.
+    /// The change must name the photo it replaces (its hash, or none). The upload (JPG, PNG or WebP,
+    /// at most 3 MB) is stored as a JPEG thumbnail within the photo limit.
     /// </summary>
     private static (string? Hash, int Status, string Error) SetPhoto(SeedData d, ProductDto product, CataloguePhotoChangeDto change)
     {
@@ -312,12 +313,41 @@ public sealed partial class Store
         byte[] bytes;
         try { bytes = Convert.FromBase64String(change.ContentBase64 ?? string.Empty); }
         catch (FormatException) { return (null, 400, "The photo could not be read."); }
-        if (bytes.Length < 4 || bytes.Length > CataloguePhotoDto.MaxBytes || bytes[0] != 0xFF || bytes[1] != 0xD8)
-            return (null, 400, $"Choose a JPEG photo of at most {CataloguePhotoDto.MaxBytes / 1024} KB.");
+        if (bytes.Length > 3 * 1024 * 1024) return (null, 400, "Choose a photo of at most 3 MB.");
+        bytes = Thumbnail(bytes);
+        if (bytes.Length == 0) return (null, 400, "The photo could not be read. Choose a JPG, PNG or WebP photo.");
         var hash = Convert.ToHexString(SHA256.HashData(bytes));
         d.ProductPhotos[product.Id] = new CataloguePhotoDto(Convert.ToBase64String(bytes), hash, bytes.Length);
         product.ImageSha256 = hash;
         return (hash, 200, string.Empty);
+    }
+
+    /// <summary>
+    /// The upload scaled down and encoded as a JPEG of at most <see cref="CataloguePhotoDto.MaxBytes"/>:
+    /// the quality is lowered first, then the size. Empty when it is not a JPG, PNG or WebP image.
+    /// </summary>
+    private static byte[] Thumbnail(byte[] upload)
+    {
+        using var codec = SKCodec.Create(new MemoryStream(upload));
+        if (codec is null || codec.EncodedFormat is not (SKEncodedImageFormat.Jpeg or SKEncodedImageFormat.Png or SKEncodedImageFormat.Webp)) return [];
+        using var original = SKBitmap.Decode(codec);
+        if (original is null) return [];
+        for (var edge = 512; ; edge = edge * 3 / 4)
+        {
+            var scale = Math.Min(1f, (float)edge / Math.Max(original.Width, original.Height));
+            var info = new SKImageInfo(Math.Max(1, (int)(original.Width * scale)), Math.Max(1, (int)(original.Height * scale)));
+            using var surface = SKSurface.Create(info);
+            // Transparent parts of a PNG or WebP become white, as JPEG has no transparency.
+            surface.Canvas.Clear(SKColors.White);
+            using (var image = SKImage.FromBitmap(original))
+                surface.Canvas.DrawImage(image, SKRect.Create(info.Width, info.Height), new SKSamplingOptions(SKFilterMode.Linear, SKMipmapMode.Linear));
+            using var snapshot = surface.Snapshot();
+            for (var quality = 85; quality >= 40; quality -= 15)
+            {
+                using var jpeg = snapshot.Encode(SKEncodedImageFormat.Jpeg, quality);
+                if (jpeg.Size <= CataloguePhotoDto.MaxBytes) return jpeg.ToArray();
+            }
+        }
     }
 
     // --- Digital menu (anonymous) ----------------------------------------------------------------

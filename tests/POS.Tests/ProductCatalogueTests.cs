@@ -7,6 +7,7 @@ using MudBlazor.Services;
 using POS.Shared.Components.Pages;
 using POS.Shared.Dtos;
 using POS.Shared.Services;
+using SkiaSharp;
 using Xunit;
 
 namespace POS.Tests;
@@ -100,5 +101,26 @@ public class ProductCatalogueTests
         page.WaitForAssertion(() => page.FindAll("button").Single(b => b.TextContent == "Delete Product").Click(), Wait);
         page.WaitForAssertion(() => Assert.DoesNotContain("Day-old Bun", page.Markup), Wait);
         Assert.DoesNotContain((await products.GetAllAsync(outletId: 1)).Data!, p => p.Id == temporary.Id);
+    }
+
+    [Fact]
+    public async Task A_png_saved_through_the_photo_client_comes_back_as_a_verified_jpeg_thumbnail()
+    {
+        var (context, products) = await OwnerAsync();
+        await using var _ = context;
+        var photos = context.Services.GetRequiredService<CataloguePhotosApiClient>();
+        var product = (await products.GetAllAsync("Butter Croissant", outletId: 1)).Data!.Single();
+        // A 900×600 PNG of noise: far over the thumbnail limit as sent.
+        using var bitmap = new SKBitmap(900, 600);
+        var random = new Random(7);
+        for (var y = 0; y < bitmap.Height; y++)
+            for (var x = 0; x < bitmap.Width; x++) bitmap.SetPixel(x, y, new SKColor((uint)random.Next() | 0xFF000000));
+        var png = bitmap.Encode(SKEncodedImageFormat.Png, 100).ToArray();
+        Assert.True(png.Length > CataloguePhotoDto.MaxBytes);
+
+        var hash = (await photos.SaveAsync("products", product.Id, new() { ExpectedSha256 = product.ImageSha256, ContentBase64 = Convert.ToBase64String(png) })).Data!;
+        var photo = (await photos.GetAsync("products", product.Id, hash)).Data!;
+
+        Assert.InRange(photo.VerifiedBytes().Length, 4, CataloguePhotoDto.MaxBytes);
     }
 }
