@@ -32,8 +32,8 @@ public static class BillingEndpoints
         payments.MapPost("/reconcile", (HttpContext http, SubscriptionPaymentConfirmation confirmation) =>
         {
             if (Tenant(store, CurrentUser(http), confirmation.ClientTenantId, out var tenant) is { } refused) return refused;
-            var (checkout, status, error) = store.RecordPayment(tenant, confirmation);
-            return checkout is null ? Error(status, error) : Results.Ok(checkout);
+            var (status, error) = store.VerifyPayment(tenant, confirmation);
+            return Error(status, error);
         });
 
         payments.MapGet("/{id:guid}/invoice.pdf", (HttpContext http, Guid id, int? clientTenantId) =>

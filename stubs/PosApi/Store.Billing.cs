@@ -1,7 +1,7 @@
 // Stands in for the cloud POS API: subscription checkouts of the client workspaces, the platform's
-// collections computed from them, and the receipt notices queued after a payment. It answers
-// unpaid: the seed's checkouts are unpaid, and a checkout is paid only when a reconcile call
-// records a payment reference for it (the stand-in has no payment gateway to ask).
+// collections computed from them, and their receipt notices. It answers unpaid: the shipped
+// seed's checkouts are unpaid and no payment reference is ever verified (the stand-in has no
+// payment gateway to ask); only a seed that a test writes holds a paid checkout.
 using System.Globalization;
 using System.Text;
 using System.Text.Json;
@@ -15,7 +15,7 @@ public sealed partial class SeedData
 {
     public SubscriptionBillingRecord SubscriptionBilling { get; set; } = new();
     public List<CheckoutRecord> SubscriptionCheckouts { get; set; } = [];
-    /// <summary>Receipt notices, queued when a payment is recorded.</summary>
+    /// <summary>Receipt notices of paid checkouts.</summary>
     public List<PaymentNotificationDto> PaymentNotifications { get; set; } = [];
 }
 
@@ -128,40 +128,13 @@ public sealed partial class Store
     });
 
     /// <summary>
-    /// Records the payment reference of an unpaid checkout as captured: the checkout is activated,
-    /// invoiced, and a receipt notice is queued for each channel.
+    /// The stand-in has no payment gateway to ask, so no payment reference is ever verified: the
+    /// checkout stays unpaid and the answer says so.
     /// </summary>
-    public (SubscriptionCheckoutDto? Checkout, int Status, string Error) RecordPayment(int tenant, SubscriptionPaymentConfirmation confirmation) => Write(d =>
-    {
-        var record = CheckoutsOf(d, tenant).FirstOrDefault(c => c.Id == confirmation.CheckoutId);
-        if (record is null) return (null, StatusCodes.Status404NotFound, "The checkout was not found in this workspace.");
-        if (record.Status is not ("Ready" or "CreationUnknown"))
-            return (null, StatusCodes.Status409Conflict, $"This checkout is {record.Status} and cannot be verified again.");
-        if (string.IsNullOrWhiteSpace(confirmation.PaymentId))
-            return (null, StatusCodes.Status400BadRequest, "Enter the payment reference to verify.");
-
-        var now = UtcNow;
-        record.Status = "Activated";
-        record.PaymentId = confirmation.PaymentId.Trim();
-        record.PaidAtUtc = now;
-        record.InvoiceNumber = $"SUB-{now:yyyy}-{d.SubscriptionCheckouts.Count(c => c.InvoiceNumber.Length > 0) + 1:0000}";
-        foreach (var (channel, ready) in NoticeChannels(d))
-        {
-            d.PaymentNotifications.Add(new PaymentNotificationDto
-            {
-                Id = Guid.NewGuid(),
-                CheckoutId = record.Id,
-                Channel = channel,
-                Status = ready ? "Accepted" : "WaitingConfiguration",
-                Detail = ready ? "Receipt handed to the provider." : $"{channel} receipts are not set up yet.",
-                Attempts = ready ? 1 : 0,
-                UpdatedAt = now,
-                ProviderReference = ready ? "ref-" + Guid.NewGuid().ToString("N")[..12] : "",
-                HistoryJson = History("", now, ready ? "Accepted" : "WaitingConfiguration"),
-            });
-        }
-        return (ToCheckout(d, record), 0, "");
-    });
+    public (int Status, string Error) VerifyPayment(int tenant, SubscriptionPaymentConfirmation confirmation) => Read(d =>
+        CheckoutsOf(d, tenant).Any(c => c.Id == confirmation.CheckoutId)
+            ? (StatusCodes.Status422UnprocessableEntity, "The payment could not be verified. The checkout stays unpaid.")
+            : (StatusCodes.Status404NotFound, "The checkout was not found in this workspace."));
 
     /// <summary>The invoice of a checkout as a one-page PDF; null when none was issued.</summary>
     public (byte[] Pdf, string Number)? InvoicePdf(int tenant, Guid id) => Read<(byte[], string)?>(d =>
@@ -195,6 +168,8 @@ public sealed partial class Store
     private SubscriptionCheckoutDto ToCheckout(SeedData d, CheckoutRecord c)
     {
         c.CreatedAtUtc ??= UtcNow.AddDays(-c.DaysAgo);
+        // Only a seed written by a test holds a paid checkout: it was paid when it was made.
+        c.PaidAtUtc ??= CapturedStatuses.Contains(c.Status) ? c.CreatedAtUtc : null;
         var plan = d.SubscriptionPlans.FirstOrDefault(p => p.Code == c.PlanCode);
         var subtotal = plan is null ? 0 : PlanPrice(plan, c.BillingCycle) ?? 0;
         var tax = Math.Round(subtotal * d.SubscriptionBilling.Profile.GstPercent / 100, 2);

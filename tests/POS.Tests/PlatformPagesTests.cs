@@ -1,4 +1,5 @@
 using System.Text;
+using System.Text.Json.Nodes;
 using AngleSharp.Dom;
 using Bunit;
 using Microsoft.AspNetCore.Authorization;
@@ -20,10 +21,36 @@ public class PlatformPagesTests
 {
     public static readonly TimeSpan Wait = TimeSpan.FromSeconds(10);
 
-    /// <summary>A scope of the program signed in as the user, and a bUnit context that falls back to it.</summary>
-    public static async Task<(IServiceScope Scope, BunitContext Context)> SignInAsync(string userName, string password)
+    /// <summary>
+    /// A second stand-in on a seed written here: the shipped one with two paid checkouts of client 1 added,
+    /// a test-mode Starter payment whose email receipt waits for set-up and a live Growth payment.
+    /// </summary>
+    private static readonly Lazy<string> PaidApi = new(() =>
     {
-        var scope = (await SignInTests.StartProgramAsync()).CreateScope();
+        var seed = JsonNode.Parse(File.ReadAllText(Path.Combine(AppContext.BaseDirectory, "seed.json")))!;
+        JsonObject Paid(string id, string plan, string cycle, bool test, string invoice, string payment) => new()
+        {
+            ["id"] = id, ["clientTenantId"] = 1, ["planCode"] = plan, ["billingCycle"] = cycle, ["status"] = "Activated",
+            ["isTestMode"] = test, ["billingStateCode"] = "KA", ["invoiceNumber"] = invoice, ["paymentId"] = payment,
+        };
+        seed["subscriptionCheckouts"]!.AsArray().Add(Paid(TestCheckout, "STARTER", "Monthly", true, "SUB-TEST-0001", "pay_platform_test"));
+        seed["subscriptionCheckouts"]!.AsArray().Add(Paid("5e1d0000-0000-4000-8000-000000000002", "GROWTH", "Annual", false, "SUB-LIVE-0001", "pay_live_test"));
+        seed["paymentNotifications"] = new JsonArray(new JsonObject
+        {
+            ["id"] = "5e1d0000-0000-4000-8000-0000000000e1", ["checkoutId"] = TestCheckout, ["channel"] = "Email",
+            ["status"] = "WaitingConfiguration", ["detail"] = "Email receipts are not set up yet.",
+        });
+        var path = Path.Combine(Directory.CreateTempSubdirectory("pos-paid-seed-").FullName, "seed.json");
+        File.WriteAllText(path, seed.ToJsonString());
+        return TestHost.StartApi(path);
+    });
+
+    private const string TestCheckout = "5e1d0000-0000-4000-8000-000000000001";
+
+    /// <summary>A scope of the program signed in as the user, and a bUnit context that falls back to it.</summary>
+    public static async Task<(IServiceScope Scope, BunitContext Context)> SignInAsync(string userName, string password, string? cloudApi = null)
+    {
+        var scope = (await SignInTests.StartProgramAsync(cloudApi)).CreateScope();
         var login = await scope.ServiceProvider.GetRequiredService<IClientAuthService>().LoginAsync(new LoginRequestDto { UserName = userName, Password = password });
         Assert.True(login!.IsSuccess);
         return (scope, ContextOf(scope.ServiceProvider));
@@ -85,19 +112,13 @@ public class PlatformPagesTests
     [Fact]
     public async Task Platform_billing_shows_a_recorded_payment_exports_it_as_csv_and_pdf_and_queues_its_receipts()
     {
-        var (scope, context) = await SignInAsync("superadmin", "Admin@123");
+        var (scope, context) = await SignInAsync("superadmin", "Admin@123", PaidApi.Value);
         using var _ = scope;
         await using var __ = context;
         var billing = scope.ServiceProvider.GetRequiredService<SubscriptionBillingApiClient>();
-        // The stand-in answers unpaid: this test's own checkout and reconcile record the payment.
-        var checkout = (await billing.CreateAsync(new SubscriptionCheckoutRequest
-        {
-            OperationId = Guid.NewGuid(), ClientTenantId = 1, PlanCode = "STARTER", BillingCycle = "Monthly",
-            BillingEmail = "accounts@demo-bakery.example", BillingMobile = "+919876543210", BillingStateCode = "KA"
-        })).Data!;
-        var paid = (await billing.ReconcileAsync(new SubscriptionPaymentConfirmation { ClientTenantId = 1, CheckoutId = checkout.Id, PaymentId = "pay_platform_test" })).Data!;
         var india = TimeZoneInfo.ConvertTimeBySystemTimeZoneId(DateTime.UtcNow, "India Standard Time");
         var expected = (await billing.PlatformOverviewAsync(new PlatformBillingFilter { From = new DateOnly(india.Year, india.Month, 1), To = DateOnly.FromDateTime(india) })).Data!;
+        var paid = expected.Payments.Single(p => p.InvoiceNumber == "SUB-TEST-0001");
         var module = context.JSInterop.SetupModule("./_content/POS.Shared/subscription-checkout.js");
         module.SetupVoid("downloadCsv").SetVoidResult();
         module.SetupVoid("downloadPdf").SetVoidResult();
@@ -125,6 +146,23 @@ public class PlatformPagesTests
         Assert.Contains("Email · Setup required", page.Find(".account-setup").TextContent);
         await Button(page, "Retry after review").ClickAsync(new());
         page.WaitForAssertion(() => Assert.Contains("1 attempts", page.Find(".account-delivery").TextContent), Wait);
+    }
+
+    [Fact]
+    public async Task Live_payments_applies_the_live_mode_and_shows_the_live_rows()
+    {
+        var (scope, context) = await SignInAsync("superadmin", "Admin@123", PaidApi.Value);
+        using var _ = scope;
+        await using var __ = context;
+        var page = context.Render<PlatformBillingPage>();
+        page.WaitForAssertion(() => Assert.Contains("SUB-TEST-0001", page.Markup), Wait);
+        Assert.Equal("True", Field(page, "Payment mode").GetAttribute("value"));
+
+        await Field(page, "Payment mode").ChangeAsync(new() { Value = "False" });
+        await Button(page, "Apply filters").ClickAsync(new());
+        page.WaitForAssertion(() => Assert.Equal("LIVE PAYMENTS", page.Find(".mode-badge").TextContent), Wait);
+        Assert.Contains("SUB-LIVE-0001", page.Find("tbody").TextContent);
+        Assert.DoesNotContain("SUB-TEST-0001", page.Markup);
     }
 
     [Fact]

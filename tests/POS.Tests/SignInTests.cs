@@ -12,9 +12,9 @@ namespace POS.Tests;
 [Collection("Device")]
 public class SignInTests
 {
-    public static async Task<IServiceProvider> StartProgramAsync()
+    public static async Task<IServiceProvider> StartProgramAsync(string? cloudApi = null)
     {
-        Preferences.Default.Set("pos.outlet.cloud-api-base-url", TestHost.CloudApi);
+        Preferences.Default.Set("pos.outlet.cloud-api-base-url", cloudApi ?? TestHost.CloudApi);
         var services = MauiProgram.CreateMauiApp().Services;
         await services.GetRequiredService<IOutletConnectivityService>().InitialiseAsync();
         return services;

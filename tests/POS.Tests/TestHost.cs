@@ -16,15 +16,19 @@ public static class TestHost
         Bunit.BunitContext.DefaultWaitTimeout = TimeSpan.FromSeconds(15);
     }
 
-    private static readonly Lazy<string> Api = new(() =>
+    private static readonly Lazy<string> Api = new(() => StartApi());
+
+    /// <summary>Starts a cloud API stand-in on a free port, on the shipped seed or the one given; answers its base address.</summary>
+    public static string StartApi(string? seed = null)
     {
         var port = FreePort();
         var entry = typeof(PosApi.Store).Assembly.EntryPoint!;
-        new Thread(() => entry.Invoke(null, [new[] { $"--PosApi:Port={port}", "--Logging:LogLevel:Default=Warning" }])) { IsBackground = true }.Start();
+        string[] args = [$"--PosApi:Port={port}", "--Logging:LogLevel:Default=Warning", .. seed is null ? [] : new[] { $"--PosApi:Seed={seed}" }];
+        new Thread(() => entry.Invoke(null, [args])) { IsBackground = true }.Start();
         var address = $"http://127.0.0.1:{port}/";
         WaitUntilAnswering(address);
         return address;
-    });
+    }
 
     /// <summary>The base address of the running cloud API stand-in.</summary>
     public static string CloudApi => Api.Value;

@@ -90,10 +90,10 @@ public class PlatformBillingPage : ComponentBase, IAsyncDisposable
         builder.AddAttribute(131, Scope);
         builder.AddContent(132, "Payment mode");
         builder.OpenElement(133, "select");
-        // The select's values are "True" and "False", which must match how BindConverter formats
-        // and parses bool, or the binding won't round-trip.
-        builder.AddAttribute(134, "value", BindConverter.FormatValue(_filter.TestMode));
-        builder.AddAttribute(135, "onchange", EventCallback.Factory.CreateBinder(this, (bool value) => _filter.TestMode = value, _filter.TestMode));
+        // The select's values are "True" and "False": the mode is written as that text and parsed
+        // back from it, so the binding round-trips.
+        builder.AddAttribute(134, "value", _filter.TestMode.ToString());
+        builder.AddAttribute(135, "onchange", EventCallback.Factory.CreateBinder(this, (string value) => _filter.TestMode = bool.Parse(value), _filter.TestMode.ToString()));
         builder.SetUpdatesAttributeName("value");
         builder.AddAttribute(136, Scope);
         builder.OpenElement(137, "option");
