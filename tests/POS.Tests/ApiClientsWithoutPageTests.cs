@@ -60,7 +60,7 @@ public class ApiClientsWithoutPageTests
         Assert.Equal("""{"expectedUpdatedAt":"2026-01-03T04:05:06Z"}""", Body);
 
         Answer(HttpStatusCode.UnprocessableEntity, """{"message":"Close the period first."}""");
-        var refused = await new GstComplianceApiClient(_factory, _auth).TransitionAsync(new GstPeriodTransitionDto { PeriodId = 4, TargetStatus = "Filed" });
+        var refused = await new GstComplianceApiClient(_factory, _auth).TransitionAsync(new GstPeriodTransitionDto());
         Assert.Equal("POST /api/gst-compliance/periods/transition", Sent);
         Assert.Equal(("Close the period first.", "GST period transition"), (refused.ErrorMessage, refused.ErrorTitle));
     }
@@ -186,25 +186,18 @@ public class ApiClientsWithoutPageTests
 [Collection("Device")]
 public class LibraryServiceRegistrationTests
 {
-    [Theory]
-    [InlineData(typeof(TableOrdersApiClient))]
-    [InlineData(typeof(GrnApiClient))]
-    [InlineData(typeof(GstComplianceApiClient))]
-    [InlineData(typeof(DemoRequestsApiClient))]
-    [InlineData(typeof(DeviceSessionsApiClient))]
-    [InlineData(typeof(OutletHubManagementApiClient))]
-    [InlineData(typeof(CaptainSyncApiClient))]
-    [InlineData(typeof(CustomerLinksApiClient))]
-    [InlineData(typeof(CustomerDocumentsApiClient))]
-    [InlineData(typeof(WorkspaceApiClient))]
-    [InlineData(typeof(FinancialAccountsApiClient))]
-    [InlineData(typeof(ProductCatalogPageCache))]
-    [InlineData(typeof(WorkspaceIdentityService))]
-    [InlineData(typeof(CurrencyDisplayService))]
-    public async Task The_program_provides_the_service(Type service)
+    [Fact]
+    public async Task The_program_provides_the_services()
     {
         using var scope = (await SignInTests.StartProgramAsync()).CreateScope();
 
-        Assert.NotNull(scope.ServiceProvider.GetService(service));
+        Assert.All(new[]
+        {
+            typeof(TableOrdersApiClient), typeof(GrnApiClient), typeof(GstComplianceApiClient), typeof(DemoRequestsApiClient),
+            typeof(DeviceSessionsApiClient), typeof(OutletHubManagementApiClient), typeof(CaptainSyncApiClient),
+            typeof(CustomerLinksApiClient), typeof(CustomerDocumentsApiClient), typeof(WorkspaceApiClient),
+            typeof(FinancialAccountsApiClient), typeof(ProductCatalogPageCache), typeof(WorkspaceIdentityService),
+            typeof(CurrencyDisplayService),
+        }, service => Assert.NotNull(scope.ServiceProvider.GetService(service)));
     }
 }

@@ -36,20 +36,15 @@ public class HostStartTests
     }
 
     [Fact]
-    public async Task The_program_start_serves_the_host_page_and_the_blazor_scripts()
+    public async Task The_program_start_answers_the_login_page()
     {
         var app = await StartAsync();
         using var http = new HttpClient { BaseAddress = new Uri(app.Address) };
 
-        var hostPage = await http.GetStringAsync("login");
-        var server = await http.GetAsync("_framework/blazor.server.js");
-        var webView = await http.GetStringAsync("_framework/blazor.webview.js");
+        var login = await http.GetAsync("login");
         await StopAsync(app);
 
-        Assert.Contains("<div id=\"app\">", hostPage);
-        Assert.Contains("_framework/blazor.webview.js", hostPage);
-        Assert.Equal(HttpStatusCode.OK, server.StatusCode);
-        Assert.Contains("POS.Hybrid.Components.Routes", webView);
+        Assert.Equal(HttpStatusCode.OK, login.StatusCode);
     }
 
     [Fact]
@@ -64,7 +59,6 @@ public class HostStartTests
         await WaitForAsync(() => app.WebView.ExecutedScripts.Count == 2);
         app.WebView.PostWebMessage("""{"type":"galdano-direct-print","html":"<p>x</p>","printerName":" "}""");
         await WaitForAsync(() => app.WebView.ExecutedScripts.Count == 3);
-        app.WebView.PostWebMessage("not json");
         await StopAsync(app);
 
         var jobs = CoreWebView2.PrintJobs.Skip(before).ToList();

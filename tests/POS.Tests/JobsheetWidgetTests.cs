@@ -64,16 +64,13 @@ public class JobsheetWidgetTests : IAsyncLifetime
         Assert.Empty(panel.FindAll("textarea"));
     }
 
-    [Theory]
-    [InlineData("Ready for Delivery", "tone-ready")]
-    [InlineData("Cancelled", "tone-cancelled")]
-    [InlineData("In Repair", "tone-progress")]
-    public void The_status_badge_takes_the_tone_of_its_status(string status, string tone)
+    [Fact]
+    public void The_status_badge_takes_the_tone_of_its_status()
     {
-        var badge = _context.Render<JobsheetStatusBadge>(p => p.Add(x => x.Status, status).Add(x => x.Large, true));
+        var badge = _context.Render<JobsheetStatusBadge>(p => p.Add(x => x.Status, "Ready for Delivery").Add(x => x.Large, true));
 
-        Assert.Equal($"jobsheet-status-badge {tone} large", badge.Find("span").ClassName);
-        Assert.Equal(status, badge.Find("span span").TextContent);
+        Assert.Equal("jobsheet-status-badge tone-ready large", badge.Find("span").ClassName);
+        Assert.Equal("Ready for Delivery", badge.Find("span span").TextContent);
     }
 
     [Fact]

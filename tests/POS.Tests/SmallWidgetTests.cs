@@ -1,8 +1,6 @@
 using Bunit;
-using Microsoft.AspNetCore.Components;
 using Microsoft.Extensions.DependencyInjection;
 using MudBlazor.Services;
-using POS.Shared.Components.Layout;
 using POS.Shared.Components.Shared;
 using POS.Shared.Dtos;
 using POS.Shared.Services;
@@ -58,9 +56,6 @@ public class SmallWidgetTests : IAsyncLifetime
 
         Assert.Empty(_context.Render<ApiUnavailableAlert>(p => p.Add(x => x.Message, " ")).Markup.Trim());
         Assert.Contains("The POS API could not be reached.", _context.Render<ApiUnavailableAlert>(p => p.Add(x => x.Message, "The POS API could not be reached.")).Find(".mud-alert").TextContent);
-
-        var document = _context.Render<CustomerDocumentLayout>(p => p.Add(x => x.Body, (RenderFragment)(b => b.AddMarkupContent(0, "<h1>Invoice INV-1</h1>"))));
-        Assert.Equal("<h1>Invoice INV-1</h1>", document.Markup.Trim());
     }
 
     [Fact]

@@ -19,9 +19,7 @@ public sealed class HybridOutletConnectivityService : IOutletConnectivityService
 
     public OutletEndpointProfileDto Profile { get; } = new() { CloudApiBaseUrl = HybridApiDefaults.CloudBaseUrl };
 
-    public int? CurrentUserId { get; private set; }
 
-    public string? CurrentUserName { get; private set; }
 
     public bool CanRecoverLocalHubService => false;
 
@@ -63,8 +61,6 @@ public sealed class HybridOutletConnectivityService : IOutletConnectivityService
 
     public Task UpdateCurrentDeviceUserAsync(int? userId, string? displayName, string? userType = null, int? staffUserId = null, CancellationToken cancellationToken = default)
     {
-        CurrentUserId = userId;
-        CurrentUserName = displayName;
         Changed?.Invoke();
         return Task.CompletedTask;
     }

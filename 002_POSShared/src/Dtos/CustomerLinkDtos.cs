@@ -29,7 +29,6 @@ public class CustomerLinkLandingDto
 {
     public string ShopName { get; set; } = string.Empty;
     public string Title { get; set; } = string.Empty;
-    public string MaskedMobile { get; set; } = string.Empty;
 }
 
 public class CustomerLinkOtpRequestDto
@@ -45,7 +44,6 @@ public class CustomerLinkVerifyDto
 
 public class CustomerLinkGrantDto
 {
-    public string Grant { get; set; } = string.Empty;
     public DateTime ExpiresAt { get; set; }
 }
 
@@ -53,7 +51,6 @@ public class CustomerLinkManagedDto
 {
     public string Code { get; set; } = string.Empty;
     public string Title { get; set; } = string.Empty;
-    public bool IsRevoked { get; set; }
     public DateTime? ExpiresAt { get; set; }
 }
 

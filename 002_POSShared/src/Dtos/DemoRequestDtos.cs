@@ -17,7 +17,6 @@ public class DemoRequestDto
     public string Email { get; set; } = string.Empty;
     public string PhoneNumber { get; set; } = string.Empty;
     public string Status { get; set; } = string.Empty;
-    public string EmailDelivery { get; set; } = string.Empty;
     public DateTime CreatedAt { get; set; }
 }
 

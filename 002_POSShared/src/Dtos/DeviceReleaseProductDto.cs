@@ -4,7 +4,5 @@ public class DeviceReleaseProductDto
 {
     public string ProductCode { get; set; } = string.Empty;
     public string Version { get; set; } = string.Empty;
-    public string DownloadUrl { get; set; } = string.Empty;
     public string Sha256 { get; set; } = string.Empty;
-    public string ReleaseNotes { get; set; } = string.Empty;
 }

@@ -8,7 +8,6 @@ public class DeviceSessionDto
     public string Platform { get; set; } = string.Empty;
     public string AppVersion { get; set; } = string.Empty;
     public DateTime LastSeenAt { get; set; }
-    public DateTime? RevokedAt { get; set; }
 }
 
 public class RevokeDeviceSessionRequestDto

@@ -10,8 +10,6 @@ public class GstCompliancePeriodDto
 
 public class GstPeriodTransitionDto
 {
-    public int PeriodId { get; set; }
-    public string TargetStatus { get; set; } = string.Empty;
     public string Reason { get; set; } = string.Empty;
 }
 
@@ -19,12 +17,8 @@ public class Gstr2bImportDto
 {
     public string Period { get; set; } = string.Empty;
     public string FileName { get; set; } = string.Empty;
-    public string ContentJson { get; set; } = string.Empty;
 }
 
 public class Gstr2bImportResultDto
 {
-    public int ImportedCount { get; set; }
-    public int MatchedCount { get; set; }
-    public int UnmatchedCount { get; set; }
 }

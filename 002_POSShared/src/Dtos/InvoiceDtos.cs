@@ -35,8 +35,6 @@ public class CounterCheckoutQuote
 
 public class InvoiceAccountingReadinessDto
 {
-    public bool IsReady { get; set; }
-    public List<string> Issues { get; set; } = new();
 }
 
 public class InvoiceListDto

@@ -256,15 +256,12 @@ public sealed class SmsAuditDto
 {
     public DateTime CreatedAt { get; set; }
     public string Action { get; set; } = "";
-    public string ChangedBy { get; set; } = "";
     public string Detail { get; set; } = "";
 }
 
 public sealed class SmsOwnerMessageDto
 {
-    public DateTime SentAt { get; set; }
     public string TemplateCode { get; set; } = "";
     public string Mobile { get; set; } = "";
     public string Status { get; set; } = "";
-    public int Segments { get; set; }
 }

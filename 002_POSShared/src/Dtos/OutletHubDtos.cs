@@ -8,7 +8,6 @@ public class OutletHubStatusDto
     public string Mode { get; set; } = string.Empty;
     public string HubRole { get; set; } = string.Empty;
     public string LocalApiBaseUrl { get; set; } = string.Empty;
-    public bool IsHealthy { get; set; }
     public bool LocalOperationsReady { get; set; }
     public long AuthorityEpoch { get; set; }
     public DateTime? LastSyncAtUtc { get; set; }
@@ -21,7 +20,6 @@ public class OutletHubDiscoveryDto
     public string OutletName { get; set; } = string.Empty;
     public string LocalApiBaseUrl { get; set; } = string.Empty;
     public string Version { get; set; } = string.Empty;
-    public bool IsReachable { get; set; }
 }
 
 public class OutletHubPairingSessionDto
@@ -47,8 +45,6 @@ public class OutletHubDevicePairResultDto
 {
     public string HubId { get; set; } = string.Empty;
     public int OutletId { get; set; }
-    public int DeviceRegistryId { get; set; }
-    public string DeviceToken { get; set; } = string.Empty;
 }
 
 public class OutletHubPairRequestDto
@@ -67,8 +63,6 @@ public class OutletDataModeChangeRequestDto
 public class OutletHubFleetHealthDto
 {
     public DateTime GeneratedAtUtc { get; set; }
-    public int DeviceCount { get; set; }
-    public int OnlineDeviceCount { get; set; }
     public long PendingUploadCount { get; set; }
     public long FailedOperationCount { get; set; }
 }
@@ -131,7 +125,6 @@ public class OutletAuthorityStateDto
     public int OutletId { get; set; }
     public string Mode { get; set; } = string.Empty;
     public long AuthorityEpoch { get; set; }
-    public int? HubRegistrationId { get; set; }
     public bool TransitionActive { get; set; }
 }
 

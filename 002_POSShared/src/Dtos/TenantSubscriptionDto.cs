@@ -135,8 +135,6 @@ public static class SubscriptionPlanPresentation
 
 public class SubscriptionFeatureDto
 {
-    public string FeatureCode { get; set; } = string.Empty;
-    public string FeatureName { get; set; } = string.Empty;
     public bool IsEnabled { get; set; }
 }
 

@@ -6,6 +6,4 @@ public class EmployeeShiftAssignment
     public int OutletId { get; set; }
     public int? ShiftTemplateId { get; set; }
     public int? StaffUserId { get; set; }
-    public DateTime StartAtUtc { get; set; }
-    public DateTime EndAtUtc { get; set; }
 }

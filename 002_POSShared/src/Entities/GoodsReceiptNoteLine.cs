@@ -6,7 +6,6 @@ public class GoodsReceiptNoteLine
     public int GoodsReceiptNoteId { get; set; }
     public int ProductId { get; set; }
     public int? ProductVariantId { get; set; }
-    public int QuantityReceived { get; set; }
     public decimal UnitCost { get; set; }
     public decimal LineTotal { get; set; }
 

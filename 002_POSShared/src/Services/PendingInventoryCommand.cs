@@ -11,6 +11,5 @@ public class PendingInventoryCommand
     public string Method { get; set; } = string.Empty;
     public string Path { get; set; } = string.Empty;
     public JsonElement Request { get; set; }
-    public string Authority { get; set; } = string.Empty;
     public DateTime SavedAt { get; set; } = DateTime.UtcNow;
 }
