@@ -19,8 +19,6 @@ public sealed class HybridOutletConnectivityService : IOutletConnectivityService
 
     public OutletEndpointProfileDto Profile { get; } = new() { CloudApiBaseUrl = HybridApiDefaults.CloudBaseUrl };
 
-
-
     public bool CanRecoverLocalHubService => false;
 
     public async Task InitialiseAsync(CancellationToken cancellationToken = default)
