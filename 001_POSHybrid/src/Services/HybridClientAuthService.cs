@@ -279,6 +279,7 @@ public class HybridClientAuthService(AuthApiClient authApiClient,
         {
             using var document = JsonDocument.Parse(content);
             var root = document.RootElement;
+            if (root.ValueKind != JsonValueKind.Object) return string.Empty;
             // Checked in this order; the first non-blank string wins. Non-JSON or a non-object
             // root yields an empty string.
             foreach (var name in new[] { "message", "detail", "title" })
@@ -568,14 +569,15 @@ public class HybridClientAuthService(AuthApiClient authApiClient,
             _sessionState.SessionToken = token;
             return;
         }
-        Preferences.Default.Set(TokenKey, token);
-
         try
         {
             await SecureStorage.Default.SetAsync(TokenKey, token);
+            Preferences.Default.Remove(TokenKey);
         }
         catch
-        { }
+        {
+            Preferences.Default.Set(TokenKey, token);
+        }
     }
 
     private async Task<AuthUserDto?> GetStoredUserAsync()
