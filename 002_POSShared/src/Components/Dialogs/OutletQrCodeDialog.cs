@@ -223,8 +223,8 @@ public class OutletQrCodeDialog : ComponentBase
                 min-width: 0;
             }
 
-            :global(html.pos-dark-theme) .outlet-qr-dialog,
-            :global(body.pos-dark-theme) .outlet-qr-dialog {
+            html.pos-dark-theme .outlet-qr-dialog,
+            body.pos-dark-theme .outlet-qr-dialog {
                 --qr-bg: #111827;
                 --qr-panel: #0f172a;
                 --qr-frame: #020617;
