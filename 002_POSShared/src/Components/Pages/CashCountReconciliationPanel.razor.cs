@@ -63,7 +63,7 @@ public partial class CashCountReconciliationPanel
     {
         // The UI Min and the confirm checkbox don't guard the request, so the rules are checked
         // again here; a count of 0 is allowed.
-        if (_request.OutletId <= 0 || _request.CashAccountId <= 0 || _request.CountedAmount < 0 || string.IsNullOrWhiteSpace(_request.Reason))
+        if (!_confirmed || _request.OutletId <= 0 || _request.CashAccountId <= 0 || _request.CountedAmount < 0 || string.IsNullOrWhiteSpace(_request.Reason))
         {
             Snackbar.Add("Select the outlet cash account, enter the physical count and provide the audit reason.", Severity.Warning);
             return;
