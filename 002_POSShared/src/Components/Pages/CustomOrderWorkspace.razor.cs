@@ -105,7 +105,12 @@ public partial class CustomOrderWorkspace
             // Inputs are cleared only after a confirmed save, so a failed attempt can be retried
             // unchanged.
             _received = _handedOver = false; _proof.Clear(); _note = "";
-            await Load(); await OnChanged.InvokeAsync();
+            try { await Load(); await OnChanged.InvokeAsync(); }
+            catch (Exception)
+            {
+                // The save is already confirmed, so the action must not be repeated.
+                _error = "The action was saved, but the order could not be refreshed. Reopen the order instead of repeating the action.";
+            }
         }
         catch (Exception)
         {
