@@ -452,7 +452,7 @@ public class MarketingSolutionPage : ComponentBase, IDisposable
             builder.OpenElement(210, "button");
             builder.AddAttribute(211, "type", "button");
             builder.AddAttribute(212, "class", MarketingCycleClass(cycle));
-            builder.AddAttribute(213, "aria-pressed", _marketingCycle.Equals(cycle, StringComparison.OrdinalIgnoreCase));
+            builder.AddAttribute(213, "aria-pressed", _marketingCycle.Equals(cycle, StringComparison.OrdinalIgnoreCase) ? "true" : "false");
             // Each iteration gets a fresh foreach variable, so every button's callback captures
             // its own cycle. Passing this as the receiver makes the click re-render this
             // component.
