@@ -80,6 +80,8 @@ public class ProfitLossReportsPage : ComponentBase
     private string? _errorMessage;
     private bool _isLoading;
     private string _activePlTab = PlProductTab;
+    private bool _canViewReports;
+    private bool _reloadForRoute;
     /// <summary>
     /// Array order is the left-to-right order of the period buttons.
     /// </summary>
@@ -604,6 +606,7 @@ public class ProfitLossReportsPage : ComponentBase
             return;
         }
 
+        _canViewReports = true;
         // The route is applied before the first load, so a deep link such as
         // /reports/profit-loss/quarterly fetches that period straight away.
         ApplyPeriodFromRoute();
@@ -632,11 +635,22 @@ public class ProfitLossReportsPage : ComponentBase
     /// <summary>
     /// Runs again when navigation changes the period segment, including SetPeriodAsync's own
     /// NavigateTo. The period is re-derived from the URL, and an empty segment keeps the current
-    /// choice.
+    /// choice. A period changed by the URL (back, or a link) reloads the report.
     /// </summary>
     protected override void OnParametersSet()
     {
+        var previousPeriod = _period;
         ApplyPeriodFromRoute();
+        _reloadForRoute = _canViewReports && _period != previousPeriod;
+    }
+
+    protected override async Task OnParametersSetAsync()
+    {
+        if (_reloadForRoute)
+        {
+            _reloadForRoute = false;
+            await LoadAsync();
+        }
     }
 
     /// <summary>
