@@ -373,7 +373,9 @@ public sealed class InvoicePrintDocument(
             .Select(group =>
             {
                 var tax = group.Sum(item => item.TaxAmount);
-                var taxableTotal = group.Sum(item => item.TaxableAmount);
+                var taxableTotal = group.Sum(item => Invoice.GstSchemaVersion >= 2
+                    ? item.TaxableAmount
+                    : lineBasis <= 0 ? 0 : Math.Round(Math.Max(0, item.Quantity * item.UnitPrice - item.Discount) * netTaxable / lineBasis, 2));
                 var cgst = group.Sum(item => item.CgstAmount);
                 var secondary = group.Sum(item => item.SgstAmount + item.UtgstAmount);
                 var igst = group.Sum(item => item.IgstAmount);
