@@ -117,9 +117,9 @@ public class OutletEndpointHandler : DelegatingHandler
         try
         {
             var response = await base.SendAsync(request, cancellationToken);
-            // A 401 from the Hub means the device credential is stale. The cached credential is
-            // dropped first, so the next request fetches a new one.
-            if (activeBase != cloudBase && response.StatusCode == HttpStatusCode.Unauthorized)
+            // A 401 from the Hub outside sign-in means the device credential is stale. The cached
+            // credential is dropped first, so the next request fetches a new one.
+            if (!cloudAuth && activeBase != cloudBase && response.StatusCode == HttpStatusCode.Unauthorized)
             {
                 await _connectivity.InvalidateLocalDeviceAuthenticationAsync(cancellationToken);
                 response.Dispose();
@@ -132,7 +132,7 @@ public class OutletEndpointHandler : DelegatingHandler
                 cloudReadFallbackRequest.Headers.Remove("X-GaldaNo-Client-Mode");
                 cloudReadFallbackRequest.Headers.TryAddWithoutValidation(
                     "X-GaldaNo-Client-Mode",
-                    "Cloud read fallback — Hub device pairing required");
+                    "Cloud read fallback - Hub device pairing required");
                 return await base.SendAsync(cloudReadFallbackRequest, cancellationToken);
             }
             // Only 5xx responses and transport failures switch endpoints. A 4xx is a real answer
