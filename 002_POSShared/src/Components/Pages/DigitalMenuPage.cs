@@ -1188,8 +1188,8 @@ public class DigitalMenuPage : ComponentBase
         color: var(--menu-accent);
     }
 
-    :global(html.pos-dark-theme) .digital-menu-shell,
-    :global(body.pos-dark-theme) .digital-menu-shell {
+    html.pos-dark-theme .digital-menu-shell,
+    body.pos-dark-theme .digital-menu-shell {
         --menu-bg: #0f172a;
         --menu-surface: #111827;
         --menu-surface-soft: #1f2937;
