@@ -36,7 +36,7 @@ public class BillingLocationPicker : ComponentBase
     {
         builder.OpenElement(0, "div");
         builder.AddAttribute(1, "class", "billing-location");
-        builder.AddAttribute(2, "aria-busy", _loading);
+        builder.AddAttribute(2, "aria-busy", _loading ? "true" : "false");
 
         builder.OpenComponent<MudAutocomplete<LocationCountryDto>>(3);
         builder.AddComponentParameter(4, "Label", "Country / region *");
