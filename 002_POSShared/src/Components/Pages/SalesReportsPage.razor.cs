@@ -68,6 +68,7 @@ public class SalesReportsPage : ComponentBase
     private int _outletId;
     private string? _errorMessage;
     private bool _isLoading;
+    private bool _canViewReports;
     /// <summary>
     /// Defaults to Today. ApplyPeriodFromRoute can replace it before the first load when the URL
     /// carries a period.
@@ -939,6 +940,7 @@ public class SalesReportsPage : ComponentBase
             return;
         }
 
+        _canViewReports = true;
         // The order matters. The route period must be applied before LoadAsync builds its request,
         // and the currency setup is loaded first so the first render of amounts uses the
         // configured format.
@@ -970,13 +972,15 @@ public class SalesReportsPage : ComponentBase
     }
 
     /// <summary>
-    /// This runs on later parameter changes too, such as navigating between period URLs. It only
-    /// updates _period and does not reload; SetPeriodAsync handles the reload when a period button
-    /// is clicked.
+    /// This runs on later parameter changes too, such as navigating between period URLs. A period
+    /// changed by the URL reloads the report; SetPeriodAsync sets _period before navigating, so a
+    /// period button loads once.
     /// </summary>
     protected override async Task OnParametersSetAsync()
     {
+        var previousPeriod = _period;
         ApplyPeriodFromRoute();
+        if (_canViewReports && _period != previousPeriod) await LoadAsync();
     }
 
     /// <summary>
