@@ -135,6 +135,27 @@ public class ReportsTests
     }
 
     [Fact]
+    public async Task A_period_reached_through_the_route_while_the_page_is_open_reloads_its_figures()
+    {
+        using var owner = await SignInAsync("owner", "Owner@123");
+        var month = (await owner.Api.GetFromJsonAsync<SalesReportDto>("api/invoices/reports/sales?period=Month"))!;
+        var year = (await owner.Api.GetFromJsonAsync<SalesReportDto>("api/invoices/reports/sales?period=Year"))!;
+        var profitLossMonth = (await owner.Api.GetFromJsonAsync<ProfitLossReportDto>("api/invoices/reports/profit-loss?period=Month"))!;
+        var profitLossYear = (await owner.Api.GetFromJsonAsync<ProfitLossReportDto>("api/invoices/reports/profit-loss?period=Year"))!;
+        await using var context = Pages(owner);
+
+        var sales = context.Render<SalesReportsPage>(p => p.Add(x => x.PeriodRoute, "monthly"));
+        sales.WaitForAssertion(() => Assert.Contains(month.RangeLabel, sales.Find(".sales-report-hero-total").TextContent), Timeout);
+        sales.Render(p => p.Add(x => x.PeriodRoute, "annual"));
+        sales.WaitForAssertion(() => Assert.Contains(year.RangeLabel, sales.Find(".sales-report-hero-total").TextContent), Timeout);
+        var profitLoss = context.Render<ProfitLossReportsPage>(p => p.Add(x => x.PeriodRoute, "year"));
+        profitLoss.WaitForAssertion(() => Assert.Contains(profitLossYear.RangeLabel, profitLoss.Markup), Timeout);
+        profitLoss.Render(p => p.Add(x => x.PeriodRoute, "monthly"));
+        profitLoss.WaitForAssertion(() => Assert.Contains(profitLossMonth.RangeLabel, profitLoss.Markup), Timeout);
+        Assert.NotEqual(month.RangeLabel, year.RangeLabel);
+    }
+
+    [Fact]
     public async Task A_custom_range_whose_from_is_after_to_gets_the_pages_warning()
     {
         const string Warning = "From date cannot be after to date.";
