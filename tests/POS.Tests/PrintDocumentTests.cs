@@ -36,6 +36,19 @@ public class PrintDocumentTests
         Assert.Contains(text, line => line.StartsWith("GRAND TOTAL") && line.EndsWith("₹1,312.50"));
     }
 
+    [Fact]
+    public void A_detailed_gst_invoice_without_stored_line_taxable_values_sums_its_tax_summary_from_the_shared_lines()
+    {
+        var invoice = Invoice();
+        invoice.ServiceMode = "GST Billing";
+        foreach (var item in invoice.Items) item.TaxRate = 5;
+
+        var html = new InvoicePrintDocument(invoice, new ReceiptTemplateSettingsDto { DefaultPaperProfile = "A4", PrintTemplate = "GST Legal Detailed" }, null, new ClientTaxProfileDto { IsGstRegistered = true }, Currency).HtmlDocument();
+
+        Assert.Contains("<td>1,100.00</td>", html);
+        Assert.Contains("<tr><td>GST 5%</td><td>1,250.00</td>", html);
+    }
+
     [Theory]
     [InlineData("Thermal58", "A4", "A4", "210mm")]
     [InlineData("A5", "", "A5", "148mm")]
