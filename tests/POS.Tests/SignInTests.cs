@@ -37,6 +37,8 @@ public class SignInTests
         Assert.True(accepted!.IsSuccess);
         Assert.True(principal.IsInRole("OWNER"));
         Assert.Equal(ClientSessionModes.CloudAuthenticated, auth.SessionStatus.Mode);
+        Assert.Equal(accepted.SessionToken, await SecureStorage.Default.GetAsync("pos.session.token"));
+        Assert.Equal("", Preferences.Default.Get("pos.session.token", ""));
 
         using (var restart = (await StartProgramAsync()).CreateScope())
         {
