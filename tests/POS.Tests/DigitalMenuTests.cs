@@ -9,7 +9,7 @@ using Xunit;
 
 namespace POS.Tests;
 
-/// <summary>The guest's table menu (J14) with the program's menu client, against the stand-in.</summary>
+/// <summary>The guest's table menu with the program's menu client, against the stand-in.</summary>
 [Collection("Device")]
 public class DigitalMenuTests
 {

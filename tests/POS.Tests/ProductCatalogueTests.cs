@@ -12,7 +12,7 @@ using Xunit;
 
 namespace POS.Tests;
 
-/// <summary>The products page (J9) with the program's services, signed in as the owner, against the stand-in.</summary>
+/// <summary>The products page with the program's services, signed in as the owner, against the stand-in.</summary>
 [Collection("Device")]
 public class ProductCatalogueTests
 {
