@@ -1,85 +1,39 @@
-using Microsoft.Maui.ApplicationModel;
 using Microsoft.Maui.Devices;
-using POS.Shared.Services;
 
 namespace POS.Hybrid.Services
 {
-	public sealed class HybridAppIdentity
+	public sealed class AppDeviceProfile
 	{
-		public string AppCode => "WINDOWS_POS";
+		public DeviceIdiom Idiom => DeviceInfo.Current.Idiom;
 
-		public string ProductName => "GaldaNo Offline";
+		public bool IsPhone => Idiom == DeviceIdiom.Phone;
+
+		public bool IsTablet => Idiom == DeviceIdiom.Tablet;
 
 		/// <summary>
-		/// Only the WinUI platform gets the Windows label, and every other platform shows the
-		/// generic app label.
+		/// Desktop, TV and Unknown all count as desktop-like, so any idiom that is neither phone
+		/// nor tablet gets the desktop layout.
 		/// </summary>
-		public string PlatformLabel => DeviceInfo.Current.Platform == DevicePlatform.WinUI ? "Windows offline POS" : "GaldaNo app";
+		public bool IsDesktopLike => Idiom == DeviceIdiom.Desktop || Idiom == DeviceIdiom.TV || Idiom == DeviceIdiom.Unknown;
 
-		public string ShellClass => "app-windows-pos";
+		/// <summary>
+		/// Phone is checked before tablet, and every other idiom falls through to "device-desktop".
+		/// </summary>
+		public string RootClass => IsPhone ? "device-phone" : (IsTablet ? "device-tablet" : "device-desktop");
 
-		public string DefaultAuthenticatedRoute => "/dashboard";
-
-		public string HttpProductToken => "GaldaNo-WindowsPOS";
+		public string WorkspaceLabel => IsPhone ? "Mobile workspace" : (IsTablet ? "Tablet workspace" : "Windows workspace");
 	}
 
-	public sealed class HybridAppShellProfile : IAppShellProfile
+	internal static class HybridApiDefaults
 	{
-		private readonly AppDeviceProfile deviceProfile;
-
-		private readonly HybridAppIdentity appIdentity;
-
-		/// <summary>
-		/// Device and identity details are read through on each access and not copied, so the
-		/// values stay current.
-		/// </summary>
-		public HybridAppShellProfile(AppDeviceProfile deviceProfile, HybridAppIdentity appIdentity)
-		{
-			this.deviceProfile = deviceProfile;
-			this.appIdentity = appIdentity;
-		}
-
-		public string AppCode => appIdentity.AppCode;
-
-		public string ShellClass => appIdentity.ShellClass;
-
-		public string DefaultAuthenticatedRoute => appIdentity.DefaultAuthenticatedRoute;
-
-		public bool IsPhone => deviceProfile.IsPhone;
-
-		public bool IsTablet => deviceProfile.IsTablet;
-
-		public bool IsDesktopLike => deviceProfile.IsDesktopLike;
-
-		public string WorkspaceLabel => deviceProfile.WorkspaceLabel;
-
-		/// <summary>
-		/// The hint follows the same phone, tablet, desktop order as the workspace label, so the
-		/// two always describe the same device class.
-		/// </summary>
-		public string NavigationHint => IsPhone ? "Touch workspace" : (IsTablet ? "Counter tablet" : "Desktop app");
-
-		public bool SupportsOutletHub => true;
-
-		public string ProductName => appIdentity.ProductName;
-
-		/// <summary>
-		/// When the platform reports a null, empty or whitespace version string, the version falls
-		/// back to "1.0" so the shell never shows a blank version.
-		/// </summary>
-		public string ProductVersion
+		public static bool IsLocalPreview
 		{
 			get
 			{
-				if (!string.IsNullOrWhiteSpace(AppInfo.Current.VersionString))
-				{
-					return AppInfo.Current.VersionString;
-				}
-
-				return "1.0";
+				return false;
 			}
 		}
 
-		public string PlatformLabel => appIdentity.PlatformLabel;
+		public static string CloudBaseUrl => "https://api.galdano.com/";
 	}
 }

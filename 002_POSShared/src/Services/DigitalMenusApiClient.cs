@@ -24,13 +24,13 @@ public class DigitalMenusApiClient
         {
             // A blank table code drops the query entirely; otherwise it is trimmed and escaped, so
             // " T 4 " becomes "?table=T%204".
-            var normalizedTableCode = string.IsNullOrWhiteSpace(tableCode)
+            var tableQuery = string.IsNullOrWhiteSpace(tableCode)
                 ? string.Empty
                 : "?table=" + Uri.EscapeDataString(tableCode.Trim());
 
             var client = ServiceCollectionExtensions.CreatePosApiClient(_httpClientFactory);
             return await client.GetFromJsonAsync<POS.Shared.Dtos.DigitalMenuDto>(
-                       $"{DigitalMenuApiPath}/outlets/{outletId}{normalizedTableCode}",
+                       $"{DigitalMenuApiPath}/outlets/{outletId}{tableQuery}",
                        cancellationToken)
                    ?? new POS.Shared.Dtos.DigitalMenuDto();
         }, "Digital menu");

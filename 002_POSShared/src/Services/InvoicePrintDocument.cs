@@ -38,15 +38,15 @@ public sealed class InvoicePrintDocument(
         var previewScale = (decimal)Math.Clamp(_receiptRoute?.FontScale ?? _receiptTemplate.FontScale, 85, 130) / 100m;
         // Densities 4 and 5 add progressively heavier text-shadow on thermal output. Lower values
         // add nothing.
-        var print = Math.Clamp(_receiptRoute?.PrintDensity ?? _receiptTemplate.PrintDensity, 1, 5);
+        var density = Math.Clamp(_receiptRoute?.PrintDensity ?? _receiptTemplate.PrintDensity, 1, 5);
         // A safe width of 0 means no fixed width. Anything above 120 mm is capped at 120.
         var printWidth = Math.Clamp(_receiptRoute?.SafeWidthMm ?? _receiptTemplate.SafeWidthMm, 0, 120);
         var scaleCss = new StringBuilder(".receipt-print{--zb-print-scale:")
             .Append(previewScale.ToString("0.00", CultureInfo.InvariantCulture))
             .Append(";}")
             .Append(".receipt-print[class*=\"--thermal\"]{font-size:calc(10.4px * var(--zb-print-scale));}");
-        if (print >= 4) scaleCss.Append(".receipt-print[class*=\"--thermal\"]{font-weight:900;text-shadow:.18px 0 #000;}");
-        if (print >= 5) scaleCss.Append(".receipt-print[class*=\"--thermal\"]{text-shadow:.25px 0 #000,0 .18px #000;}");
+        if (density >= 4) scaleCss.Append(".receipt-print[class*=\"--thermal\"]{font-weight:900;text-shadow:.18px 0 #000;}");
+        if (density >= 5) scaleCss.Append(".receipt-print[class*=\"--thermal\"]{text-shadow:.25px 0 #000,0 .18px #000;}");
         if (printWidth > 0) scaleCss.Append(".receipt-print[class*=\"--thermal\"]{width:").Append(printWidth).Append("mm;max-width:").Append(printWidth).Append("mm;}");
         // The scale CSS is spliced in by replacing "</head>" in the preview document. If the
         // preview markup has no head close tag, the style is silently not applied.

@@ -111,8 +111,8 @@ public class InvoicesApiClient(
             // This is reset on every attempt, so it names a rollback from this call only.
             LastRolledBackCommandId = null;
 
-            string store = await RecoveryScopeAsync();
-            var existing = await commandStore.ReadAsync(store);
+            string scope = await RecoveryScopeAsync();
+            var existing = await commandStore.ReadAsync(scope);
             if (existing is not null)
             {
                 // Resubmitting identical contents reuses the saved command and its Id; different
@@ -160,7 +160,7 @@ public class InvoicesApiClient(
                 "X-GaldaNo-Expected-Authority", authority);
             // The save must happen before the POST. If the POST were sent first, an interruption
             // could leave a request with no local record to retry.
-            await commandStore.SaveAsync(store, command);
+            await commandStore.SaveAsync(scope, command);
 
             IsSendingCommand = true;
             PendingCommandChanged?.Invoke();
@@ -177,7 +177,7 @@ public class InvoicesApiClient(
             if (response.StatusCode is HttpStatusCode.BadRequest
                 or HttpStatusCode.UnprocessableEntity)
             {
-                await commandStore.RemoveAsync(store, command.Id);
+                await commandStore.RemoveAsync(scope, command.Id);
                 LastRolledBackCommandId = command.Id;
             }
             await ApiClientHelper.EnsureSuccessOrThrowFriendlyAsync(response);
@@ -193,7 +193,7 @@ public class InvoicesApiClient(
             }
             // The command is removed only after a usable response, which is what ends the pending
             // state.
-            await commandStore.RemoveAsync(store, command.Id);
+            await commandStore.RemoveAsync(scope, command.Id);
             return invoice;
         }
         catch (Microsoft.JSInterop.JSException exception)

@@ -327,27 +327,27 @@ namespace POS.Shared.Services
                     // Only POST to "" (the plain save) or to one of these workflow paths is
                     // accepted as a POST. The "is" pattern applies to Path only, and the whole
                     // pattern is then combined with Method by &&.
-                    bool confirmHasBody = command.Method == "POST"
+                    bool postMatch = command.Method == "POST"
                         && command.Path is "" or "status" or "repair-items"
                             or "finalize-repair" or "deliver"
                             or "collect-outstanding";
                     // Splitting gives, for example, "5/sticker-unlock" -> ["5", "sticker-unlock"]
                     // and "estimate/12" -> ["estimate", "12"]. Both PUT shapes need exactly two
                     // segments and a positive id.
-                    string[] stickerSegments = command.Path.Split('/');
+                    string[] pathSegments = command.Path.Split('/');
                     bool stickerMatch = command.Method == "PUT"
-                        && stickerSegments.Length == 2
-                        && int.TryParse(stickerSegments[0], out int stickerId)
+                        && pathSegments.Length == 2
+                        && int.TryParse(pathSegments[0], out int stickerId)
                         && stickerId > 0
-                        && stickerSegments[1] == "sticker-unlock";
+                        && pathSegments[1] == "sticker-unlock";
                     bool estimateMatch = command.Method == "PUT"
-                        && stickerSegments.Length == 2
-                        && stickerSegments[0] == "estimate"
-                        && int.TryParse(stickerSegments[1], out int estimateId)
+                        && pathSegments.Length == 2
+                        && pathSegments[0] == "estimate"
+                        && int.TryParse(pathSegments[1], out int estimateId)
                         && estimateId > 0;
                     // Any other method and path pair is refused before anything is saved or sent,
                     // so a malformed stored record is never replayed.
-                    if (!confirmHasBody && !stickerMatch && !estimateMatch)
+                    if (!postMatch && !stickerMatch && !estimateMatch)
                         throw new InvalidOperationException(
                             "Unsupported saved jobsheet request.");
 
@@ -386,7 +386,7 @@ namespace POS.Shared.Services
                     // operation already landed. A 404 falls through and the original request is
                     // sent again with the same OperationId. Any other failure throws and the
                     // record is kept.
-                    if (recovery && confirmHasBody && command.Path.Length == 0)
+                    if (recovery && postMatch && command.Path.Length == 0)
                     {
                         using HttpRequestMessage confirm = new(HttpMethod.Post,
                             "api/jobsheets/confirm-save")

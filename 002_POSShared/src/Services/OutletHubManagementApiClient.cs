@@ -25,30 +25,30 @@ public sealed class OutletHubManagementApiClient
            ?? throw new InvalidOperationException("Sync coverage returned no response.");
 
     public async Task<OutletHubDiagnosticsDto> GetDiagnosticsAsync(int id, CancellationToken ct = default)
-        => await (await Client).GetFromJsonAsync<OutletHubDiagnosticsDto>($"{Outlets}/{id}/diagnostics", ct)
+        => await (await Client).GetFromJsonAsync<OutletHubDiagnosticsDto>($"{OutletHubsApiPath}/{id}/diagnostics", ct)
            ?? throw new InvalidOperationException("Cloud diagnostics returned no response.");
 
     public async Task<IReadOnlyList<OutletBrowserTargetDto>> GetBrowserTargetsAsync(CancellationToken ct = default)
-        => await (await Client).GetFromJsonAsync<List<OutletBrowserTargetDto>>($"{Outlets}/browser-targets", ct)
+        => await (await Client).GetFromJsonAsync<List<OutletBrowserTargetDto>>($"{OutletHubsApiPath}/browser-targets", ct)
            ?? [];
 
-    private const string Outlets = "api/outlet-hubs";
+    private const string OutletHubsApiPath = "api/outlet-hubs";
     public async Task<IReadOnlyList<ManagedOutletHubDto>> GetAsync(CancellationToken cancellationToken = default)
-        => await (await Client).GetFromJsonAsync<List<ManagedOutletHubDto>>(Outlets, cancellationToken)
+        => await (await Client).GetFromJsonAsync<List<ManagedOutletHubDto>>(OutletHubsApiPath, cancellationToken)
            ?? [];
 
     public async Task<IReadOnlyList<OutletAuthorityStateDto>> GetAuthorityAsync(CancellationToken cancellationToken = default)
-        => await (await Client).GetFromJsonAsync<List<OutletAuthorityStateDto>>($"{Outlets}/authority", cancellationToken) ?? [];
+        => await (await Client).GetFromJsonAsync<List<OutletAuthorityStateDto>>($"{OutletHubsApiPath}/authority", cancellationToken) ?? [];
 
     /// <summary>
     /// Both authority calls carry the expected epoch, so the server can reject a change when
     /// authority has already moved.
     /// </summary>
     public Task<ApiResult<bool>> ActivateEmergencyCloudAsync(int outletId, long expectedEpoch, string reason, CancellationToken cancellationToken = default)
-        => PostAsync($"{Outlets}/authority/{outletId}/emergency-cloud", new EmergencyCloudTakeoverRequestDto{ExpectedAuthorityEpoch=expectedEpoch,ConfirmOriginalWriterIsolated=true,Reason=reason},"Emergency Cloud takeover blocked",cancellationToken);
+        => PostAsync($"{OutletHubsApiPath}/authority/{outletId}/emergency-cloud", new EmergencyCloudTakeoverRequestDto{ExpectedAuthorityEpoch=expectedEpoch,ConfirmOriginalWriterIsolated=true,Reason=reason},"Emergency Cloud takeover blocked",cancellationToken);
 
     public Task<ApiResult<bool>> ReturnToHubAsync(int outletId, long expectedEpoch, int targetHubRegistrationId, CancellationToken cancellationToken = default)
-        => PostAsync($"{Outlets}/authority/{outletId}/return-to-hub", new RestoreHubAuthorityRequestDto{ExpectedAuthorityEpoch=expectedEpoch,TargetHubRegistrationId=targetHubRegistrationId},"Return to Hub blocked",cancellationToken);
+        => PostAsync($"{OutletHubsApiPath}/authority/{outletId}/return-to-hub", new RestoreHubAuthorityRequestDto{ExpectedAuthorityEpoch=expectedEpoch,TargetHubRegistrationId=targetHubRegistrationId},"Return to Hub blocked",cancellationToken);
 
     public async Task<ApiResult<bool>> PromoteAsync(int id, CancellationToken cancellationToken = default)
     {
@@ -56,7 +56,7 @@ public sealed class OutletHubManagementApiClient
         {
             // The confirmation flags are always sent as true, so the caller must have obtained the
             // operator's confirmation before calling.
-            using var response = await (await Client).PostAsJsonAsync($"{Outlets}/{id}/promote",
+            using var response = await (await Client).PostAsJsonAsync($"{OutletHubsApiPath}/{id}/promote",
                 new PromoteOutletHubRequestDto
                 {
                     ConfirmNoActiveWorkOnPreviousPrimary = true,
@@ -75,7 +75,7 @@ public sealed class OutletHubManagementApiClient
     {
         try
         {
-            using var response = await (await Client).PostAsync($"{Outlets}/{id}/disable", null, cancellationToken);
+            using var response = await (await Client).PostAsync($"{OutletHubsApiPath}/{id}/disable", null, cancellationToken);
             await ApiClientHelper.EnsureSuccessOrThrowFriendlyAsync(response);
             return ApiResult<bool>.Success(true);
         }
@@ -86,10 +86,10 @@ public sealed class OutletHubManagementApiClient
     }
 
     public async Task<ApiResult<bool>> SyncNowAsync(int id, CancellationToken cancellationToken = default)
-        => await PostAsync($"{Outlets}/{id}/sync-now", null, "Sync request failed", cancellationToken);
+        => await PostAsync($"{OutletHubsApiPath}/{id}/sync-now", null, "Sync request failed", cancellationToken);
 
     public async Task<ApiResult<bool>> SetAutoSyncAsync(int id, bool enabled, CancellationToken cancellationToken = default)
-        => await PostAsync($"{Outlets}/{id}/sync-control", new OutletHubSyncControlRequestDto
+        => await PostAsync($"{OutletHubsApiPath}/{id}/sync-control", new OutletHubSyncControlRequestDto
         {
             AutoSyncEnabled = enabled
         }, "Sync control failed", cancellationToken);

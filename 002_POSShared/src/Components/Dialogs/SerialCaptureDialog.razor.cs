@@ -23,7 +23,7 @@ namespace POS.Shared.Components.Dialogs
         /// a1\n\nB2" gives two values. Each use re-parses, so the count and the list saved always
         /// match the current text.
         /// </summary>
-        private List<string> _values => (_value ?? string.Empty)
+        private List<string> ParsedValues => (_value ?? string.Empty)
             .Split(new[] { '\r', '\n', ',', ';' }, StringSplitOptions.RemoveEmptyEntries | StringSplitOptions.TrimEntries)
             .Distinct(StringComparer.OrdinalIgnoreCase).ToList();
 
@@ -37,7 +37,7 @@ namespace POS.Shared.Components.Dialogs
         /// leave the dialog open without any message. The Disabled button enforces the same rule,
         /// but this check still applies if Save is reached some other way.
         /// </summary>
-        private void Save() { if (_values.Count == Quantity) MudDialog.Close(DialogResult.Ok(_values)); }
+        private void Save() { if (ParsedValues.Count == Quantity) MudDialog.Close(DialogResult.Ok(ParsedValues)); }
         private void Cancel() => MudDialog.Cancel();
 
         protected override void BuildRenderTree(RenderTreeBuilder builder)
@@ -83,13 +83,13 @@ namespace POS.Shared.Components.Dialogs
 
             // Same test as Save, so the caption turns green exactly when the button becomes
             // usable.
-            var complete = _values.Count == Quantity;
+            var complete = ParsedValues.Count == Quantity;
             builder.OpenComponent<MudText>(17);
             builder.AddComponentParameter(18, "Typo", Typo.caption);
             builder.AddComponentParameter(19, "Color", complete ? Color.Success : Color.Warning);
             builder.AddComponentParameter(20, "ChildContent", (RenderFragment)(b =>
             {
-                b.AddContent(0, _values.Count);
+                b.AddContent(0, ParsedValues.Count);
                 b.AddContent(1, " of ");
                 b.AddContent(2, Quantity);
                 b.AddContent(3, " unique values captured");
@@ -107,7 +107,7 @@ namespace POS.Shared.Components.Dialogs
             builder.AddComponentParameter(4, "Variant", Variant.Filled);
             builder.AddComponentParameter(5, "Color", Color.Primary);
             builder.AddComponentParameter(6, "OnClick", EventCallback.Factory.Create<MouseEventArgs>(this, Save));
-            builder.AddComponentParameter(7, "Disabled", _values.Count != Quantity);
+            builder.AddComponentParameter(7, "Disabled", ParsedValues.Count != Quantity);
             builder.AddComponentParameter(8, "ChildContent", (RenderFragment)(b => b.AddContent(0, "Use serials")));
             builder.CloseComponent();
         }

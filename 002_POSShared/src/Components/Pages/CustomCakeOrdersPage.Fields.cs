@@ -185,7 +185,7 @@ public partial class CustomCakeOrdersPage : ComponentBase
     /// Only a tab keyed "settings" is gated by the settings permission. Every other key always
     /// shows.
     /// </summary>
-    private bool CanShowTab((string key, string label, string icon, int wip) x) => x.key != "settings" || _canSettings;
+    private bool CanShowTab((string key, string label, string icon, int count) x) => x.key != "settings" || _canSettings;
     private Task SelectOrder(CakeOrder order)
     {
         // Orders still waiting for outlet sync cannot be opened. The current selection stays

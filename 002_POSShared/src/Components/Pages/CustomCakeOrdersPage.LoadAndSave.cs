@@ -55,7 +55,7 @@ public partial class CustomCakeOrdersPage
     private string BookingLink => _settings is null
         ? "Complete setup to create link"
         : $"{Navigation.BaseUri}cake-order?key={_settings.ChannelId:D}";
-    private void CopyBookingLink()
+    private void OpenBookingPage()
     {
         if (_settings is null)
         {

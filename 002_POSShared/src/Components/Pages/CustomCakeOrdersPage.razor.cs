@@ -71,7 +71,7 @@ public partial class CustomCakeOrdersPage : ComponentBase
         __builder.CloseElement();
         __builder.OpenElement(37, "button");
         __builder.AddAttribute(38, "class", "secondary-action");
-        __builder.AddAttribute<Microsoft.AspNetCore.Components.Web.MouseEventArgs>(39, "onclick", Microsoft.AspNetCore.Components.EventCallback.Factory.Create<Microsoft.AspNetCore.Components.Web.MouseEventArgs>(this, new System.Action(this.CopyBookingLink)));
+        __builder.AddAttribute<Microsoft.AspNetCore.Components.Web.MouseEventArgs>(39, "onclick", Microsoft.AspNetCore.Components.EventCallback.Factory.Create<Microsoft.AspNetCore.Components.Web.MouseEventArgs>(this, new System.Action(this.OpenBookingPage)));
         __builder.AddAttribute(40, "b-o4knfzq4z6");
         __builder.AddContent(41, "Booking page");
         __builder.CloseElement();
@@ -622,7 +622,7 @@ public partial class CustomCakeOrdersPage : ComponentBase
                 __builder.CloseElement();
                 __builder.OpenElement(411, "button");
                 __builder.AddAttribute(412, "class", "secondary-action");
-                __builder.AddAttribute<Microsoft.AspNetCore.Components.Web.MouseEventArgs>(413, "onclick", Microsoft.AspNetCore.Components.EventCallback.Factory.Create<Microsoft.AspNetCore.Components.Web.MouseEventArgs>(this, new System.Action(this.CopyBookingLink)));
+                __builder.AddAttribute<Microsoft.AspNetCore.Components.Web.MouseEventArgs>(413, "onclick", Microsoft.AspNetCore.Components.EventCallback.Factory.Create<Microsoft.AspNetCore.Components.Web.MouseEventArgs>(this, new System.Action(this.OpenBookingPage)));
                 __builder.AddAttribute(414, "b-o4knfzq4z6");
                 __builder.AddMarkupContent(415, "Open page ↗");
                 __builder.CloseElement();

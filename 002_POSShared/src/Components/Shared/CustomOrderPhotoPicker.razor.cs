@@ -36,9 +36,9 @@ public partial class CustomOrderPhotoPicker : ComponentBase, IAsyncDisposable
             stage = "reading or compressing the photo";
             // Asks only for the free slots; with 4 allowed and 3 held, at most 1 photo is
             // prepared, and never a negative count.
-            var b = await _module.InvokeAsync<Batch>("prepare", _input, Math.Max(0, MaxFiles - Files.Count), MaxOriginalMb);
-            _error = string.Join(" ", b.Errors);
-            foreach (var image in b.Results)
+            var batch = await _module.InvokeAsync<Batch>("prepare", _input, Math.Max(0, MaxFiles - Files.Count), MaxOriginalMb);
+            _error = string.Join(" ", batch.Errors);
+            foreach (var image in batch.Results)
             {
                 stage = "transferring the compressed photo";
                 // Rejects zero or over 1 MB compressed before any chunk is pulled.
