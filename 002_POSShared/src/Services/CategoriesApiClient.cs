@@ -50,7 +50,7 @@ public class CategoriesApiClient
         // Id 0 creates through POST; any other id updates that category through PUT.
         var response = model.Id == 0
             ? await client.PostAsJsonAsync("api/categories", model, cancellationToken)
-            : await client.PutAsJsonAsync($"{"api/categories"}/{model.Id}", model, cancellationToken);
+            : await client.PutAsJsonAsync($"api/categories/{model.Id}", model, cancellationToken);
         await ApiClientHelper.EnsureSuccessOrThrowFriendlyAsync(response);
         // The server must echo the saved category; an empty body is an error even though the save
         // succeeded.
@@ -63,7 +63,7 @@ public class CategoriesApiClient
         // Failures surface through EnsureSuccessOrThrowFriendlyAsync, not through ApiResult.
         var response = await (await ApiClientHelper
             .CreateAuthorizedClientAsync(_httpClientFactory, _authService))
-            .DeleteAsync($"{"api/categories"}/{id}", cancellationToken);
+            .DeleteAsync($"api/categories/{id}", cancellationToken);
 
         await ApiClientHelper.EnsureSuccessOrThrowFriendlyAsync(response);
     }

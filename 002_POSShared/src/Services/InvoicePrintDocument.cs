@@ -631,8 +631,7 @@ public sealed class InvoicePrintDocument(
         foreach (var item in Invoice.Items)
         {
             lines.AddRange(Wrap(DisplayItemName(item), width));
-            var item_text = $"{item.Quantity:0.##} x {CurrencyDisplay.Format(item.UnitPrice)}";
-            lines.Add(Pair(item_text, CurrencyDisplay.Format(item.LineTotal), width));
+            lines.Add(Pair($"{item.Quantity:0.##} x {CurrencyDisplay.Format(item.UnitPrice)}", CurrencyDisplay.Format(item.LineTotal), width));
             var taxLine = TaxLine(item);
             if (!string.IsNullOrWhiteSpace(taxLine))
                 lines.AddRange(Wrap(taxLine, width));

@@ -229,7 +229,7 @@ public class InvoicesApiClient(
         {
             return await ApiClientHelper.CreateAuthorizedClientAsync(httpClientFactory, authService)
                        .GetFromJsonAsync<List<InvoiceListDto>>(
-                           $"{"api/invoices"}/shift/{shiftId}",
+                           $"api/invoices/shift/{shiftId}",
                            cancellationToken)
                    ?? [];
         }, "Shift invoices");
@@ -243,7 +243,7 @@ public class InvoicesApiClient(
         {
             return await ApiClientHelper.CreateAuthorizedClientAsync(httpClientFactory, authService)
                 .GetFromJsonAsync<InvoiceDetailDto>(
-                    $"{"api/invoices"}/{id}", cancellationToken);
+                    $"api/invoices/{id}", cancellationToken);
         }, "Invoice detail");
 
     public Task<ApiResult<SalesReportDto>> GetSalesReportAsync(
@@ -292,7 +292,7 @@ public class InvoicesApiClient(
         {
             return await ApiClientHelper.CreateAuthorizedClientAsync(httpClientFactory, authService)
                        .GetFromJsonAsync<InvoiceAccountingReadinessDto>(
-                           $"{"api/invoices"}/accounting-readiness?outletId={outletId}&invoiceDate={Uri.EscapeDataString(invoiceDate.ToString("O"))}{BuildPaymentMethodsQuery(paymentMethods)}",
+                           $"api/invoices/accounting-readiness?outletId={outletId}&invoiceDate={Uri.EscapeDataString(invoiceDate.ToString("O"))}{BuildPaymentMethodsQuery(paymentMethods)}",
                            cancellationToken)
                    ?? new InvoiceAccountingReadinessDto();
         }, "Invoice accounting readiness");

@@ -1111,8 +1111,7 @@ public class CakeOrderBookingPage : ComponentBase
             // This always advances to the next half-hour boundary, even when already on one.
             // Seconds are kept on nextSlot but dropped by the time format. For example, 14:10 adds
             // 20 to give 2:30 PM, and 14:30 adds 30 to give 3:00 PM.
-            var roundedMinute = 30 - (leadEarliest.Minute % 30);
-            var nextSlot = leadEarliest.AddMinutes(roundedMinute);
+            var nextSlot = leadEarliest.AddMinutes(30 - (leadEarliest.Minute % 30));
             _deliveryDate = nextSlot.Date;
             _deliveryTime = nextSlot.ToString("h:mm tt", System.Globalization.CultureInfo.InvariantCulture);
         }

@@ -97,10 +97,9 @@ public partial class CustomCakeOrdersPage
         if (_outletId != outlet) return;
         // Users with settings rights get the full settings, and the rest get only the intake
         // catalogue.
-        var settingsTask = _canSettings
+        var settingsResponse = await (_canSettings
             ? Api.SettingsAsync(outlet)
-            : Api.IntakeCatalogueAsync(outlet);
-        var settingsResponse = await settingsTask;
+            : Api.IntakeCatalogueAsync(outlet));
         if (_outletId != outlet) return;
         _settings = settingsResponse.Data;
         LoadRules();
