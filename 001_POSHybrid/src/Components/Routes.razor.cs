@@ -124,8 +124,8 @@ public class Routes : ComponentBase
             await OutletConnectivity.InitialiseAsync();
 
             POS.Shared.Dtos.AuthUserDto? currentUser = null;
-            // Polls up to 4 times with 250 ms gaps, so the loader waits at most about 750 ms of
-            // delay plus call time before giving up on finding a user.
+            // Polls up to 4 times, waiting 250 ms after each miss, so the loader waits at most about
+            // 1 s of delay plus call time before giving up on finding a user.
             for (var attempt = 0; attempt < 4; attempt++)
             {
                 currentUser = await AuthService.GetCurrentUserAsync();

@@ -174,8 +174,8 @@ public class HybridClientAuthService(AuthApiClient authApiClient,
         var result = preferCloudLogin
             ? await LoginAgainstCloudAsync(request)
             : await _api.LoginAsync(request);
-        // Only a successful cloud login counts as cloud validation; a hub login does not start the
-        // offline window timer from the cloud's point of view.
+        // Only a successful cloud login counts as cloud validation; a hub login is recorded as a
+        // PrimaryOffline session instead.
         if (preferCloudLogin && result.IsSuccess && result.Data?.IsSuccess == true) checkedCloudDirectly = true;
         // Falls back to the hub only when the cloud was unreachable, not when it answered with a
         // rejection, and never on a read-only replica.

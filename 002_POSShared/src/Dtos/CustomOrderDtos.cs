@@ -128,7 +128,7 @@ public sealed record CustomOrderSettings
     public int DailyCapacity { get; init; }
     public int MaxPhotos { get; init; } = 4;
     public int MaxOriginalPhotoMb { get; init; } = 3;
-    // Rule fields for the page's LoadRules/SaveRules/SavePhotoRetention (their partial is missing);
+    // Rule fields for the page's LoadRules/SaveRules/SavePhotoRetention (in CustomCakeOrdersPage.State.cs);
     // named after the booking profile and the settings form labels.
     public int MinimumLeadHours { get; init; }
     public bool AcceptOnlineOrders { get; init; }

@@ -87,7 +87,7 @@ public class ProductBulkImportRequestDto
 }
 
 // Only RowNumber and Name are read by the page; the other columns are the core product fields
-// the (missing) bulk-import dialog is expected to fill.
+// the bulk-import dialog fills.
 public class ProductBulkImportRowDto
 {
     public int RowNumber { get; set; }

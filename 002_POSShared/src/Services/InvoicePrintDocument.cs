@@ -330,7 +330,7 @@ public sealed class InvoicePrintDocument(
         var interstate = Invoice.GstSupplyType.Contains("Inter", StringComparison.OrdinalIgnoreCase);
         // Schema version 2 and later store a taxable value on each line, so net taxable is their
         // sum. Older invoices derive it as GrandTotal minus Tax, floored at zero. For example,
-        // 1180 − 180 gives 900.
+        // 1180 − 180 gives 1000.
         var netTaxable = Invoice.GstSchemaVersion >= 2
             ? Invoice.Items.Sum(item => item.TaxableAmount)
             : Math.Max(0, Invoice.GrandTotal - Invoice.Tax);

@@ -484,7 +484,7 @@ namespace POS.Shared.Services
             }
             finally
             {
-                // Runs on every exit, including a failed gate wait path after entry. It clears the
+                // Runs on every exit once the gate is held. It clears the
                 // flag, releases the gate, and notifies listeners so the UI can refresh the
                 // pending state.
                 IsSendingCommand = false;

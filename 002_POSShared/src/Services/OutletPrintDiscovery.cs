@@ -28,8 +28,7 @@ public static class OutletPrintDiscovery
             return proof is not null && OutletPrintLease.VerifyProof(lease.ProofKey, nonce, proof.Proof);
         }
         // A rejected proof or malformed address/candidate is removed by the caller, but is not a
-        // user- or plugin-visible exception. Local cancellation still propagates naturally when ct
-        // belongs to the caller rather than a short candidate timeout.
+        // user- or plugin-visible exception.
         catch (Exception ex) when (ex is HttpRequestException or JsonException or TaskCanceledException) { return false; }
     }
 }

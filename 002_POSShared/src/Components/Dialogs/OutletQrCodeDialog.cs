@@ -38,8 +38,8 @@ public class OutletQrCodeDialog : ComponentBase
     private static readonly int[] QrSizes = [220, 240, 260];
     /// <summary>
     /// Feeds the --qr-size CSS variable. The stylesheet treats it as an upper bound: width is
-    /// min(--qr-size, 66vw, 34dvh). On a 600px-tall viewport 34dvh is 204px, so 260 px also renders
-    /// at 204px.
+    /// min(--qr-size, 66vw, 34dvh), or min(--qr-size, 70vw, 32dvh) up to 760px tall. On a 600px-tall
+    /// viewport 32dvh is 192px, so 260 px also renders at 192px.
     /// </summary>
     private string QrPreviewStyle => $"--qr-size:{_qrSize}px";
     private string QrTitle
