@@ -181,7 +181,8 @@ public class PlatformPagesTests
         Assert.Single(page.FindAll("tbody tr"));
         Assert.Contains("Cancelled", page.Find("tbody tr").TextContent);
 
-        await Field(page, "Recorded from").ChangeAsync(new() { Value = DateTime.Today.AddDays(1).ToString("yyyy-MM-dd") });
+        var indiaToday = TimeZoneInfo.ConvertTimeBySystemTimeZoneId(DateTime.UtcNow, "India Standard Time");
+        await Field(page, "Recorded from").ChangeAsync(new() { Value = indiaToday.AddDays(1).ToString("yyyy-MM-dd") });
         await Button(page, "Apply filters").ClickAsync(new());
         page.WaitForAssertion(() => Assert.Equal("Choose a 'Recorded from' date on or before the 'Through' date.", page.Find("[role=alert]").TextContent), Wait);
         Assert.Empty(page.FindAll(".account-ledger"));
