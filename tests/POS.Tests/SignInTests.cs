@@ -1,7 +1,10 @@
+using Bunit;
 using Microsoft.Maui.Storage;
+using Microsoft.AspNetCore.Components;
 using Microsoft.AspNetCore.Components.Authorization;
 using Microsoft.Extensions.DependencyInjection;
 using POS.Hybrid;
+using POS.Hybrid.Components;
 using POS.Shared.Dtos;
 using POS.Shared.Services;
 using Xunit;
@@ -50,5 +53,19 @@ public class SignInTests
         using var afterSignOut = (await StartProgramAsync()).CreateScope();
         Assert.Null(await afterSignOut.ServiceProvider.GetRequiredService<IClientAuthService>().GetCurrentUserAsync());
         Assert.False((await state.GetAuthenticationStateAsync()).User.Identity!.IsAuthenticated);
+    }
+
+    [Fact]
+    public async Task A_session_restore_that_throws_still_gives_way_to_the_router()
+    {
+        using var scope = (await StartProgramAsync()).CreateScope();
+        await using var context = PlatformPagesTests.ContextOf(scope.ServiceProvider);
+        context.Services.AddSingleton<IClientAuthService>(new UnreadableSessionAuth());
+        context.Services.GetRequiredService<NavigationManager>().NavigateTo("/pricing");
+
+        var routes = context.Render<Routes>();
+
+        routes.WaitForAssertion(() => Assert.NotEmpty(routes.FindAll(".mkt-plan-card")), PlatformPagesTests.Wait);
+        Assert.DoesNotContain("Restoring session", routes.Markup);
     }
 }

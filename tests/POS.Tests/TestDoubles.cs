@@ -39,3 +39,15 @@ public sealed class RecordingPortalLauncher : ISubscriptionPortalLauncher
     public List<string> Opened { get; } = [];
     public Task OpenAsync(string portalUrl) { Opened.Add(portalUrl); return Task.CompletedTask; }
 }
+
+/// <summary>A session store that cannot be read: every call for the current user throws.</summary>
+public sealed class UnreadableSessionAuth : IClientAuthService
+{
+    public event Action? SessionChanged { add { } remove { } }
+    public ClientSessionStatusDto SessionStatus { get; } = new();
+    public Task<AuthUserDto?> GetCurrentUserAsync() => throw new IOException("The session store cannot be read.");
+    public Task<string?> GetSessionTokenAsync() => Task.FromResult<string?>(null);
+    public Task<LoginResultDto?> LoginAsync(LoginRequestDto request) => throw new NotSupportedException();
+    public Task RevalidateAsync(CancellationToken cancellationToken = default) => Task.CompletedTask;
+    public Task LogoutAsync() => Task.CompletedTask;
+}

@@ -149,6 +149,11 @@ public class Routes : ComponentBase
                     currentUser.StaffUserId);
             }
         }
+        catch (Exception)
+        {
+            // A failing connectivity or auth call is not rethrown, so the re-render below still runs
+            // and the router shows with no restored user.
+        }
         finally
         {
             // Set in finally so a failing connectivity or auth call still drops the loader and
